@@ -1,0 +1,21 @@
+using GMA.Helper;
+using GMA.Languages;
+using GMA.ViewModels;
+using Newtonsoft.Json.Linq;
+using Rg.Plugins.Popup.Extensions;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace GMA.Views
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class Measurements : ContentPage
+    {
+        public Measurements()
+        {
+            InitializeComponent();
+            // Each new page gets its own view model, so no state is shared between instances.
+            BindingContext = new MeasurementsViewModel();
+        }
+    }
+}

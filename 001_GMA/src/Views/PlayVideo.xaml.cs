@@ -1,0 +1,49 @@
+using System;
+using Rg.Plugins.Popup.Services;
+using Xamarin.Forms;
+
+namespace GMA.Views
+{
+    public partial class PlayVideo : ContentPage
+    {
+        /// <summary>
+        /// Shows the page title and loads the web view; only links containing "vimeo" are rewritten
+        /// into player addresses with autoplay, and every other link loads as given. videoUrl must
+        /// not be null.
+        /// </summary>
+        public PlayVideo(string videoUrl, string videoTitle)
+        {
+            InitializeComponent();
+            Title = videoTitle;
+
+            var st = "";
+            if (videoUrl.Contains("vimeo"))
+            {
+
+                string URLid = videoUrl.Replace("https://vimeo.com/", "");
+                if (URLid.Contains("/"))
+                {
+                    // An unlisted link such as "123/abc" becomes video 123 with hash "?h=abc".
+                    // Only the first two segments are used.
+                    string[] broken = URLid.Split('/');
+                    st = "https://player.vimeo.com/video/" + broken[0] + "?h=" + broken[1] + "&autoplay=1";
+                }
+                else
+                {
+                    st = "https://player.vimeo.com/video/" + URLid + "?autoplay=1";
+                }
+
+                mediaElement.Source = st;
+            }
+            else
+            {
+                mediaElement.Source = videoUrl;
+            }
+        }
+
+        static bool IsPortrait(Page p)
+        {
+            return p.Width < p.Height;
+        }
+    }
+}

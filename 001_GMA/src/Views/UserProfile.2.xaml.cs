@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace GMA.Views
+{
+    public partial class UserProfile : ContentPage
+    {
+    }
+}
