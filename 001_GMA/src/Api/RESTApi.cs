@@ -38,7 +38,7 @@ namespace GMA.Api
         public async static Task<HttpResponseMessage> Login(string email, string password, String gym_name, string device_id)
         {
             SetAppId();
-            string URL = "https://backend.fitclub.example/oauth/token";
+            string URL = Constants.BASE_PATH + "oauth/token";
             HttpClientHandler clientHandler = new HttpClientHandler();
             // The cache is used only when there is no internet and an unexpired entry exists for
             // this exact URL. With no internet and an expired or missing entry, the network call
@@ -95,7 +95,7 @@ namespace GMA.Api
         public async static Task<SchedulerList> GetSchedulers(string resource_id, string page, string date, string time, bool only_a_day)
         {
             SetAppId();
-            string URL = "https://backend.fitclub.example/";
+            string URL = Constants.BASE_PATH;
             // A resource id of "0" means no resource filter, so gym_resource_id is left out of the
             // query.
             if (resource_id == "0")
@@ -166,7 +166,7 @@ namespace GMA.Api
         public async static Task<TrainingVideoCategoryList> GetTrainingVideoCategories(String page)
         {
             SetAppId();
-            string URL = "https://backend.fitclub.example/v2/training_videos?" +
+            string URL = Constants.BASE_PATH + "v2/training_videos?" +
                 "page=" + page;
             // Here the token is read before the offline check, so offline calls still access
             // secure storage.
@@ -204,7 +204,7 @@ namespace GMA.Api
         public static async Task<TrainingVideoList> GetTrainingVideos(String video_category_id, String page)
         {
             SetAppId();
-            string URL = "https://backend.fitclub.example/v2/training_videos/" + video_category_id +
+            string URL = Constants.BASE_PATH + "v2/training_videos/" + video_category_id +
                 "?page=" + page;
             string token = await AuthToken.GetToken();
             HttpClientHandler clientHandler = new HttpClientHandler();
@@ -240,7 +240,7 @@ namespace GMA.Api
         public async static Task<GmaAppVersions> GetAppVersions()
         {
             SetAppId();
-            string URL = "https://backend.fitclub.example/v2/dashboard/get_app_latest_version/";
+            string URL = Constants.BASE_PATH + "v2/dashboard/get_app_latest_version/";
             string token = await AuthToken.GetToken();
             HttpClientHandler clientHandler = new HttpClientHandler();
             var client = new HttpClient(clientHandler);
@@ -273,7 +273,7 @@ namespace GMA.Api
         public async static Task<MyScheduleList> GetMySchedules()
         {
             SetAppId();
-            string URL = "https://backend.fitclub.example/v2/calendars/my_schedules";
+            string URL = Constants.BASE_PATH + "v2/calendars/my_schedules";
             string token = await AuthToken.GetToken();
             HttpClientHandler clientHandler = new HttpClientHandler();
             var client = new HttpClient(clientHandler);
@@ -308,7 +308,7 @@ namespace GMA.Api
         public async static Task<PtScheduleList> GetMyPTSchedules()
         {
             SetAppId();
-            string URL = "https://backend.fitclub.example/v2/calendars/my_pt_schedules";
+            string URL = Constants.BASE_PATH + "v2/calendars/my_pt_schedules";
             string token = await AuthToken.GetToken();
             HttpClientHandler clientHandler = new HttpClientHandler();
             var client = new HttpClient(clientHandler);
@@ -342,7 +342,7 @@ namespace GMA.Api
         /// </summary>
         public async static Task<UpdatePasswordResponse> UpdatePassword(string password, string password_confirmation)
         {
-            string URL = "https://backend.fitclub.example/v2/members/update_password";
+            string URL = Constants.BASE_PATH + "v2/members/update_password";
 
             HttpClientHandler clientHandler = new HttpClientHandler();
             try
@@ -371,7 +371,7 @@ namespace GMA.Api
         /// </summary>
         public async static Task<AttendeeResponse> UpdateProfile(string birthdate)
         {
-            string URL = "https://backend.fitclub.example/v2/members/update_profile?birthdate=" + birthdate;
+            string URL = Constants.BASE_PATH + "v2/members/update_profile?birthdate=" + birthdate;
 
             HttpClientHandler clientHandler = new HttpClientHandler();
             try
@@ -397,7 +397,7 @@ namespace GMA.Api
         /// </summary>
         public async static Task<AttendeeResponse> AddAttendee(string calendar_id)
         {
-            string URL = "https://backend.fitclub.example/v2/calendars/add_event_attendee?id=" + calendar_id;
+            string URL = Constants.BASE_PATH + "v2/calendars/add_event_attendee?id=" + calendar_id;
 
             HttpClientHandler clientHandler = new HttpClientHandler();
             try
@@ -423,7 +423,7 @@ namespace GMA.Api
         /// </summary>
         public async static Task<AttendeeResponse> UpdateMemberNotification(string notification_type, bool notification_value)
         {
-            string URL = "https://backend.fitclub.example/v2/members/update_member_notifications?notification_type=" + notification_type + 
+            string URL = Constants.BASE_PATH + "v2/members/update_member_notifications?notification_type=" + notification_type + 
                 "&notification_value=" + notification_value;
 
             HttpClientHandler clientHandler = new HttpClientHandler();
@@ -450,7 +450,7 @@ namespace GMA.Api
         /// </summary>
         public async static Task<AttendeeResponse> RemoveAttendee(string calendar_id)
         {
-            string URL = "https://backend.fitclub.example/v2/calendars/delete_event_attendee?id=" + calendar_id;
+            string URL = Constants.BASE_PATH + "v2/calendars/delete_event_attendee?id=" + calendar_id;
 
             HttpClientHandler clientHandler = new HttpClientHandler();
             try
@@ -475,7 +475,7 @@ namespace GMA.Api
         /// </summary>
         public async static Task<AttendeeResponse> DeletePortalUser(string portal_user_id)
         {
-            string URL = "https://backend.fitclub.example/v2/members/delete_portal_user?portal_user_id=" + portal_user_id;
+            string URL = Constants.BASE_PATH + "v2/members/delete_portal_user?portal_user_id=" + portal_user_id;
 
             HttpClientHandler clientHandler = new HttpClientHandler();
             try
@@ -501,7 +501,7 @@ namespace GMA.Api
         /// </summary>
         public async static Task<CancelRecurrentPayment> CancelRecurrentPayment(string payment_id)
         {
-            string URL = "https://backend.fitclub.example/v2/members/cancel_recurrent_payment?id=" + payment_id;
+            string URL = Constants.BASE_PATH + "v2/members/cancel_recurrent_payment?id=" + payment_id;
 
             HttpClientHandler clientHandler = new HttpClientHandler();
             try
@@ -527,7 +527,7 @@ namespace GMA.Api
         /// </summary>
         public async static Task<HttpResponseMessage> AddPlayer(string player_id, String mobile_type)
         {
-            string URL = "https://backend.fitclub.example/v2/members/add_player";
+            string URL = Constants.BASE_PATH + "v2/members/add_player";
 
             HttpClientHandler clientHandler = new HttpClientHandler();
             try
@@ -555,7 +555,7 @@ namespace GMA.Api
         /// </summary>
         public async static Task<HttpResponseMessage> RemovePlayer(string player_id, string token)
         {
-            string URL = "https://backend.fitclub.example/v2/members/remove_player";
+            string URL = Constants.BASE_PATH + "v2/members/remove_player";
 
             HttpClientHandler clientHandler = new HttpClientHandler();
             try
@@ -581,7 +581,7 @@ namespace GMA.Api
         public async static Task<SubscriptionTypeList> GetSubscriptionTypes()
         {
             SetAppId();
-            string URL = "https://backend.fitclub.example/v2/members/subscription_types";
+            string URL = Constants.BASE_PATH + "v2/members/subscription_types";
             string token = await AuthToken.GetToken();
             HttpClientHandler clientHandler = new HttpClientHandler();
             var client = new HttpClient(clientHandler);
@@ -613,7 +613,7 @@ namespace GMA.Api
         public async static Task<SubscriptionCategoriesList> GetSubscriptionTypesByCategories()
         {
             SetAppId();
-            string URL = "https://backend.fitclub.example/v2/members/subscription_types_by_category";
+            string URL = Constants.BASE_PATH + "v2/members/subscription_types_by_category";
             string token = await AuthToken.GetToken();
             HttpClientHandler clientHandler = new HttpClientHandler();
             var client = new HttpClient(clientHandler);
@@ -648,7 +648,7 @@ namespace GMA.Api
         public async static Task<GymResources> GetGymResources()
         {
             SetAppId();
-            string URL = "https://backend.fitclub.example/v2/calendars/get_gym_resources";
+            string URL = Constants.BASE_PATH + "v2/calendars/get_gym_resources";
             string token = await AuthToken.GetToken();
             HttpClientHandler clientHandler = new HttpClientHandler();
             var client = new HttpClient(clientHandler);
@@ -684,7 +684,7 @@ namespace GMA.Api
         public async static Task<SubdomainList> GetSubdomains(string email_address)
         {
             SetAppId();
-            string URL = "https://backend.fitclub.example/users/get_subdomains?email=" + email_address;
+            string URL = Constants.BASE_PATH + "users/get_subdomains?email=" + email_address;
             string token = await AuthToken.GetToken();
             HttpClientHandler clientHandler = new HttpClientHandler();
             if (Xamarin.Essentials.Connectivity.NetworkAccess != NetworkAccess.Internet && !Current.IsExpired(URL))
@@ -716,7 +716,7 @@ namespace GMA.Api
         public async static Task<MyProfile> GetMyProfile()
         {
             SetAppId();
-            string URL = "https://backend.fitclub.example/v2/members/me";
+            string URL = Constants.BASE_PATH + "v2/members/me";
             string token = await AuthToken.GetToken();
             HttpClientHandler clientHandler = new HttpClientHandler();
             var client = new HttpClient(clientHandler);
@@ -747,7 +747,7 @@ namespace GMA.Api
         public async static Task<Dashboard> GetDashboard()
         {
             SetAppId();
-            string URL = "https://backend.fitclub.example/v2/dashboard";
+            string URL = Constants.BASE_PATH + "v2/dashboard";
             string token = await AuthToken.GetToken();
             HttpClientHandler clientHandler = new HttpClientHandler();
             var client = new HttpClient(clientHandler);
@@ -777,7 +777,7 @@ namespace GMA.Api
         public async static Task<Gym> GetGymInfo()
         {
             SetAppId();
-            string URL = "https://backend.fitclub.example/v2/members/gym_info";
+            string URL = Constants.BASE_PATH + "v2/members/gym_info";
             string token = await AuthToken.GetToken();
             HttpClientHandler clientHandler = new HttpClientHandler();
             var client = new HttpClient(clientHandler);
@@ -811,7 +811,7 @@ namespace GMA.Api
         public async static Task<List<ClosedPeriod>> GetClosedPeriods()
         {
             SetAppId();
-            string URL = "https://backend.fitclub.example/v2/members/get_closed_periods";
+            string URL = Constants.BASE_PATH + "v2/members/get_closed_periods";
             string token = await AuthToken.GetToken();
             HttpClientHandler clientHandler = new HttpClientHandler();
             var client = new HttpClient(clientHandler);
@@ -844,7 +844,7 @@ namespace GMA.Api
         /// </summary>
         public async static Task<Account> SearchGym(string gymName)
         {
-            string URL = "https://backend.fitclub.example/v2/accounts/search_gym?gym_name=" + gymName;
+            string URL = Constants.BASE_PATH + "v2/accounts/search_gym?gym_name=" + gymName;
             var token = await AuthToken.GetToken();
             HttpClientHandler clientHandler = new HttpClientHandler();
             try
@@ -867,7 +867,7 @@ namespace GMA.Api
         /// </summary>
         public async static Task<List<Account>> SearchGymList(string gymName)
         {
-            string URL = "https://backend.fitclub.example/v2/accounts/search_gyms_by_code?gym_name=" + gymName;
+            string URL = Constants.BASE_PATH + "v2/accounts/search_gyms_by_code?gym_name=" + gymName;
             var token = await AuthToken.GetToken();
             HttpClientHandler clientHandler = new HttpClientHandler();
             try
@@ -889,7 +889,7 @@ namespace GMA.Api
         {
             // The email and optional gym name are appended raw. A null gym name leaves the
             // parameter out, but an empty one adds "&gym_name=".
-            string URL = "https://backend.fitclub.example/v2/pus/forgot_password?email=" + email;
+            string URL = Constants.BASE_PATH + "v2/pus/forgot_password?email=" + email;
             var token = await AuthToken.GetToken();
             HttpClientHandler clientHandler = new HttpClientHandler();
             if(gym_name != null)
@@ -918,7 +918,7 @@ namespace GMA.Api
         public async static Task<MembershipList> GetMemberships(int page)
         {
             SetAppId();
-            string URL = "https://backend.fitclub.example/v2/members/memberships?page=" + page;
+            string URL = Constants.BASE_PATH + "v2/members/memberships?page=" + page;
             string token = await AuthToken.GetToken();
             HttpClientHandler clientHandler = new HttpClientHandler();
             var client = new HttpClient(clientHandler);
@@ -950,7 +950,7 @@ namespace GMA.Api
             SetAppId();
             // The double slash is part of both the request URL and the cache key, so changing it
             // makes existing cached entries unreachable.
-            string URL = "https://backend.fitclub.example//v2/members/measurements?page=" + page;
+            string URL = Constants.BASE_PATH + "/v2/members/measurements?page=" + page;
             string token = await AuthToken.GetToken();
             HttpClientHandler clientHandler = new HttpClientHandler();
             var client = new HttpClient(clientHandler);
@@ -982,7 +982,7 @@ namespace GMA.Api
             SetAppId();
             // Each page is cached separately. Offline, only pages fetched within the last day are
             // available.
-            string URL = "https://backend.fitclub.example/v2/members/payments?page=" + page;
+            string URL = Constants.BASE_PATH + "v2/members/payments?page=" + page;
             string token = await AuthToken.GetToken();
             HttpClientHandler clientHandler = new HttpClientHandler();
             var client = new HttpClient(clientHandler);
@@ -1012,7 +1012,7 @@ namespace GMA.Api
         public async static Task<RecurrentPaymentList> GetRecurrentPayments(int page)
         {
             SetAppId();
-            string URL = "https://backend.fitclub.example/v2/members/recurrent_payments?page=" + page;
+            string URL = Constants.BASE_PATH + "v2/members/recurrent_payments?page=" + page;
             string token = await AuthToken.GetToken();
             HttpClientHandler clientHandler = new HttpClientHandler();
             var client = new HttpClient(clientHandler);
@@ -1045,7 +1045,7 @@ namespace GMA.Api
         public async static Task<CheckInList> GetCheckIns(int page)
         {
             SetAppId();
-            string URL = "https://backend.fitclub.example/v2/members/check_ins?page=" + page;
+            string URL = Constants.BASE_PATH + "v2/members/check_ins?page=" + page;
             string token = await AuthToken.GetToken();
             HttpClientHandler clientHandler = new HttpClientHandler();
             var client = new HttpClient(clientHandler);
@@ -1079,7 +1079,7 @@ namespace GMA.Api
         public async static Task<NotificationList> GetNotifications(int page)
         {
             SetAppId();
-            string URL = "https://backend.fitclub.example/v2/members/notifications?page=" + page;
+            string URL = Constants.BASE_PATH + "v2/members/notifications?page=" + page;
             string token = await AuthToken.GetToken();
             HttpClientHandler clientHandler = new HttpClientHandler();
             var client = new HttpClient(clientHandler);

@@ -1,4 +1,3 @@
-using GMA.Services;
 using System;
 using System.Collections.Generic;
 using System.Net.Http;

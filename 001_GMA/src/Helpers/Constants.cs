@@ -1,10 +1,11 @@
 namespace GMA.Helpers
 {
     /// <summary>
-    /// Values shared across the app; changing them affects every caller at build time.
+    /// Values shared across the app. BASE_PATH is the base of every RESTApi URL; the environment
+    /// variable GMA_BASE_PATH, when set, points it at another server.
     /// </summary>
     public static class Constants
     {
-        public const string BASE_PATH = "https://portal.backend.example/";
+        public static readonly string BASE_PATH = System.Environment.GetEnvironmentVariable("GMA_BASE_PATH") ?? "https://portal.backend.example/";
     }
 }

@@ -42,7 +42,7 @@ namespace GMA.Views
                 }
             }
 
-            ForgotPasswordResponse forgotPasswordResponse = await RESTApi.ResetPassword(email, subdomain);
+            ForgotPasswordModel forgotPasswordResponse = await RESTApi.ResetPassword(email, subdomain);
 
             switch(forgotPasswordResponse.message)
             {

@@ -1,4 +1,3 @@
-using GMA.Data.Gym;
 using GMA.Helpers;
 using GMA.Models;
 using GMA.ViewModels;

@@ -1,5 +1,6 @@
 using System;
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 using GMA.Views;
 using GMA.Helpers;
 using GMA.Models;

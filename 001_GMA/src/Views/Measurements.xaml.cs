@@ -1,8 +1,5 @@
-using GMA.Helper;
-using GMA.Languages;
 using GMA.ViewModels;
 using Newtonsoft.Json.Linq;
-using Rg.Plugins.Popup.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,6 +1,5 @@
 using GMA.Convertors;
 using GMA.Resources;
-using GMA.ViewModels.Secondary;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;

@@ -92,7 +92,7 @@ namespace GMA.Views
         /// </summary>
         private async Task DownloadDataAsync() 
         {
-            QRCoderClass data = await RESTApi.GetMyProfile();
+            MyProfile data = await RESTApi.GetMyProfile();
             // Uses the first entry of the profile's code list; an empty list throws here.
             string qrcode = data.qr_code_lists[0].qr_code_id;
             this.static_qr_code = qrcode;

@@ -5,7 +5,6 @@ using GMA.Resources;
 using GMA.ViewModels;
 using System;
 using System.Threading.Tasks;
-using Xamarin.CommunityToolkit.Extensions;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,14 +1,10 @@
-using Rg.Plugins.Popup.Extensions;
 using System.Net.Http;
 
-using Xamarin.CommunityToolkit.Extensions;
-using Xamarin.CommunityToolkit.ObjectModel;
 using Xamarin.CommunityToolkit.UI.Views;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using GMA.ViewModels;
-using GMA.Popups;
 using GMA.Resources;
 
 namespace GMA.Views

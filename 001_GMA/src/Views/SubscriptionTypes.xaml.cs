@@ -4,7 +4,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using GMA.Models;
 using GMA.Api;
-using GMA.Widgets;
 using Acr.UserDialogs;
 using GMA.Resources;
 

@@ -1,0 +1,7 @@
+namespace GMA.Droid
+{
+    public class MainActivity
+    {
+        public static void Main(string[] args) { }
+    }
+}

@@ -1,0 +1,65 @@
+// Stand-in for the OneSignal push service (OneSignalSDK.Xamarin). It is not rebuilt: this phone
+// has one device id that stays the same in its data folder, push is on or off as the app sets it,
+// and the phone (stubs/Phone) raises NotificationOpened when the user opens a push.
+using System;
+using System.IO;
+using OneSignalSDK.Xamarin.Core;
+
+namespace OneSignalSDK.Xamarin.Core
+{
+    public class Notification
+    {
+        public string title { get; set; }
+        public string body { get; set; }
+    }
+
+    public class NotificationOpenedResult
+    {
+        public Notification notification { get; set; }
+    }
+
+    public class PushSubscriptionState
+    {
+        public string userId { get; set; }
+    }
+
+    public delegate void NotificationOpenedDelegate(NotificationOpenedResult result);
+}
+
+namespace OneSignalSDK.Xamarin
+{
+    public class OneSignal
+    {
+        public static OneSignal Default { get; } = new OneSignal();
+
+        public string AppId { get; private set; }
+
+        public bool PushEnabled { get; set; }
+
+        public event NotificationOpenedDelegate NotificationOpened;
+
+        public void Initialize(string appId) => AppId = appId;
+
+        public void PromptForPushNotificationsWithUserResponse() { }
+
+        /// <summary>This phone's device id, made once and kept in the phone's data folder.</summary>
+        public PushSubscriptionState PushSubscriptionState
+        {
+            get
+            {
+                var dir = Environment.GetEnvironmentVariable("GMA_PHONE_DATA");
+                if (string.IsNullOrEmpty(dir))
+                    dir = Path.Combine(Path.GetTempPath(), "gma-phone");
+                Directory.CreateDirectory(dir);
+                var file = Path.Combine(dir, "onesignal_device_id.txt");
+                if (!File.Exists(file))
+                    File.WriteAllText(file, Guid.NewGuid().ToString());
+                return new PushSubscriptionState { userId = File.ReadAllText(file).Trim() };
+            }
+        }
+
+        /// <summary>The user opens a push notification on the phone.</summary>
+        public void Open(string title, string body) =>
+            NotificationOpened?.Invoke(new NotificationOpenedResult { notification = new Notification { title = title, body = body } });
+    }
+}
