@@ -1,9 +1,13 @@
 // Stand-in for the OneSignal push service (OneSignalSDK.Xamarin). It is not rebuilt: this phone
 // has one device id that stays the same in its data folder, push is on or off as the app sets it,
-// and the phone (stubs/Phone) raises NotificationOpened when the user opens a push.
+// and the phone (stubs/Phone) raises NotificationOpened when the user opens a push; a new phone
+// starts with a fresh instance (Reset).
 using System;
 using System.IO;
+using System.Runtime.CompilerServices;
 using OneSignalSDK.Xamarin.Core;
+
+[assembly: InternalsVisibleTo("Phone")]
 
 namespace OneSignalSDK.Xamarin.Core
 {
@@ -30,7 +34,9 @@ namespace OneSignalSDK.Xamarin
 {
     public class OneSignal
     {
-        public static OneSignal Default { get; } = new OneSignal();
+        public static OneSignal Default { get; private set; } = new OneSignal();
+
+        internal static void Reset() => Default = new OneSignal();
 
         public string AppId { get; private set; }
 

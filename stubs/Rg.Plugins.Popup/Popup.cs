@@ -1,12 +1,16 @@
 // Stand-in for Rg.Plugins.Popup: a stack of popup pages that the phone (stubs/Phone) shows on top
-// of the app's page. Animations are kept as set; the phone does not draw them.
+// of the app's page. Animations are kept as set; the phone does not draw them. A new phone starts
+// with an empty stack (Reset).
 using System;
 using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using Rg.Plugins.Popup.Enums;
 using Rg.Plugins.Popup.Events;
 using Rg.Plugins.Popup.Pages;
 using Xamarin.Forms;
+
+[assembly: InternalsVisibleTo("Phone")]
 
 namespace Rg.Plugins.Popup.Enums
 {
@@ -61,7 +65,9 @@ namespace Rg.Plugins.Popup.Services
 
     public static class PopupNavigation
     {
-        public static IPopupNavigation Instance { get; } = new PopupStackNavigation();
+        public static IPopupNavigation Instance { get; private set; } = new PopupStackNavigation();
+
+        internal static void Reset() => Instance = new PopupStackNavigation();
 
         public static Task PushAsync(PopupPage page, bool animate = true) => Instance.PushAsync(page, animate);
 
