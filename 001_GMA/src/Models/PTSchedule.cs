@@ -1,5 +1,6 @@
 using GMA.Resources;
 using System.Collections.Generic;
+using Xamarin.Forms;
 
 namespace GMA.Models
 {
@@ -76,6 +77,26 @@ namespace GMA.Models
 		public string recuring_payment { get; set; }
 		public string next_recurrent_payment_date { get; set; }
 		public string recurring_status { get; set; }
+		/// <summary>
+		/// Hex colour for the status bar, green only when recurring_status is exactly "active".
+		/// </summary>
+		public string status_color
+		{
+			get
+			{
+				if (this.recurring_status == "active")
+				{
+					Color color = Color.Green;
+					return color.ToHex();
+				}
+				else
+				{
+					// Any other status, including null, is shown as red.
+					Color color = Color.Red;
+					return color.ToHex();
+				}
+			}
+		}
 	}
 
 	public class RecurrentPaymentList

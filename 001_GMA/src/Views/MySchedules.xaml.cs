@@ -15,7 +15,6 @@ using Xamarin.Forms.Xaml;
 namespace GMA.Views
 {
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Views/MySchedules.xaml")]
     public partial class MySchedules : ContentPage
     {
         public MySchedules()

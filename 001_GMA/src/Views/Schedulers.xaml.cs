@@ -302,8 +302,9 @@ namespace GMA.Views
         private void TimePicker_PropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             // Only changes to Time trigger a refresh. Other property notifications from the picker
-            // are ignored.
-            if (e.PropertyName == "Time")
+            // are ignored, and so is the default time the constructor sets before any resource
+            // is selected.
+            if (e.PropertyName == "Time" && !onInitialize)
             {
                 pages = 1;
                 page_no = 1;

@@ -1,8 +1,0 @@
-using Xamarin.Forms;
-
-namespace GMA.Views
-{
-    public partial class UserProfile : ContentPage
-    {
-    }
-}
