@@ -39,6 +39,7 @@ namespace GMA.ViewModels
         }
         public int page_no = 1;
         public int pages = 1;
+        public Command LoadItemsCommand { get; }
 
         public MeasurementsViewModel()
         {
@@ -63,6 +64,15 @@ namespace GMA.ViewModels
                     return page_no <= pages;
                 }
             };
+            // Reloads from page 1; a load already running (IsBusy) is left to finish instead.
+            LoadItemsCommand = new Command(async () =>
+            {
+                if (IsBusy)
+                    return;
+                page_no = 1;
+                Items.Clear();
+                await DownloadDataAsync();
+            });
             // Not awaited, so the constructor returns at once and the results appear through
             // property change notifications.
             DownloadDataAsync();
