@@ -244,7 +244,7 @@ namespace Xamarin.Forms.Platform.Phone
                 foreach (var seen in screen.Look(under, true))
                     if (seen.Name != null || !string.IsNullOrEmpty(seen.Value))
                         Console.WriteLine(seen);
-                if (screen.BaseChain[0] is Shell shell && screen.App.MainPage == shell)
+                if (screen.BaseChain[0] is Shell shell && screen.App.MainPage == shell && shell.CurrentItem.CurrentItem.Stack.Count < 2)
                 {
                     Console.WriteLine("[flyout]");
                     foreach (var seen in screen.LookFlyout(shell))

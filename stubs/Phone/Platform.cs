@@ -65,8 +65,7 @@ namespace Xamarin.Forms.Platform.Phone
         public Task<Stream> GetStreamAsync(Uri uri, CancellationToken cancellationToken) =>
             new HttpClient().GetStreamAsync(uri);
 
-        public IIsolatedStorageFile GetUserStoreForApplication() =>
-            throw new NotSupportedException("this phone keeps no isolated storage");
+        public IIsolatedStorageFile GetUserStoreForApplication() => new Storage();
 
         /// <summary>Device.OpenUri: the phone's browser opens the URL.</summary>
         public void OpenUriAction(Uri uri) => Console.WriteLine("[browser] " + uri);
@@ -77,6 +76,27 @@ namespace Xamarin.Forms.Platform.Phone
 
         /// <summary>Nothing is drawn, so a view without children takes no room.</summary>
         public SizeRequest GetNativeSize(VisualElement view, double widthConstraint, double heightConstraint) => new SizeRequest(Size.Zero);
+    }
+
+    /// <summary>The app's isolated storage (Forms keeps its image cache there): a folder in the phone's data folder.</summary>
+    sealed class Storage : IIsolatedStorageFile
+    {
+        static string PathOf(string path) =>
+            System.IO.Path.Combine(Environment.GetEnvironmentVariable("GMA_PHONE_DATA"), "isolated_storage", path);
+
+        public Task CreateDirectoryAsync(string path) => Task.FromResult(Directory.CreateDirectory(PathOf(path)));
+
+        public Task<bool> GetDirectoryExistsAsync(string path) => Task.FromResult(Directory.Exists(PathOf(path)));
+
+        public Task<bool> GetFileExistsAsync(string path) => Task.FromResult(File.Exists(PathOf(path)));
+
+        public Task<DateTimeOffset> GetLastWriteTimeAsync(string path) => Task.FromResult(new DateTimeOffset(File.GetLastWriteTimeUtc(PathOf(path))));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access) =>
+            Task.FromResult<Stream>(new FileStream(PathOf(path), mode, access));
+
+        public Task<Stream> OpenFileAsync(string path, FileMode mode, FileAccess access, FileShare share) =>
+            Task.FromResult<Stream>(new FileStream(PathOf(path), mode, access, share));
     }
 
     /// <summary>Animations run to their end at once (nobody watches them).</summary>

@@ -1,7 +1,8 @@
 // Stand-in for the phone's screen, as Xamarin.Forms' Android renderers keep it: the page on top
 // (a popup over a modal page over the navigation or Shell page) and the pages under it have their
 // renderers (IsPlatformEnabled), Shell content is created from its template, and pages get
-// Appearing and Disappearing as they come into view and leave it. What a page shows is read from
+// Appearing and Disappearing as they come into view and leave it; a web view on the page in view
+// loads its URL (Navigating, Navigated; the page itself is not fetched). What a page shows is read from
 // its visual tree; list rows are made from their item templates, as the platform makes them.
 using System;
 using System.Collections;
@@ -51,6 +52,7 @@ namespace Xamarin.Forms.Platform.Phone
     {
         readonly HashSet<Page> enabled = new HashSet<Page>();
         readonly ConditionalWeakTable<Element, List<Row>> made = new ConditionalWeakTable<Element, List<Row>>();
+        readonly ConditionalWeakTable<WebView, string> loaded = new ConditionalWeakTable<WebView, string>();
         List<Page> shown = new List<Page>();
 
         public Application App { get; set; }
@@ -100,7 +102,26 @@ namespace Xamarin.Forms.Platform.Phone
                 page.SendDisappearing();
             foreach (var page in now.Where(p => !before.Contains(p)).ToList())
                 page.SendAppearing();
+            foreach (var page in PopupNavigation.Instance.PopupStack.Prepend(chain[chain.Count - 1]).ToList())
+                changed |= Load(page);
             return changed;
+        }
+
+        /// <summary>Web views on the page load their URL, as far as the page's events go: Navigating, then Navigated.</summary>
+        bool Load(Page page)
+        {
+            bool any = false;
+            foreach (var web in ((IElementController)page).Descendants().OfType<WebView>().ToList())
+                if (web.IsVisible && web.Source is UrlWebViewSource source && (!loaded.TryGetValue(web, out var url) || url != source.Url))
+                {
+                    any = true;
+                    loaded.AddOrUpdate(web, source.Url);
+                    var navigating = new WebNavigatingEventArgs(WebNavigationEvent.NewPage, source, source.Url);
+                    ((IWebViewController)web).SendNavigating(navigating);
+                    if (!navigating.Cancel)
+                        ((IWebViewController)web).SendNavigated(new WebNavigatedEventArgs(WebNavigationEvent.NewPage, source, source.Url, WebNavigationResult.Success));
+                }
+            return any;
         }
 
         /// <summary>A page and the pages it shows, down to the one in view; every page with a renderer goes to rendered.</summary>
@@ -297,11 +318,11 @@ namespace Xamarin.Forms.Platform.Phone
         static string NameOf(Element element, Dictionary<Element, string> names) =>
             !string.IsNullOrEmpty(element.StyleId) ? element.StyleId : names.TryGetValue(element, out var name) ? name : null;
 
-        /// <summary>Names of the views a page keeps in fields (x:Name makes such fields; code-built pages have their own).</summary>
+        /// <summary>Names of the views a page of the app keeps in fields (x:Name makes such fields; code-built pages have their own).</summary>
         static Dictionary<Element, string> FieldNames(Page page)
         {
             var names = new Dictionary<Element, string>();
-            for (var type = page.GetType(); type != typeof(Page) && type != null; type = type.BaseType)
+            for (var type = page.GetType(); type.Assembly != typeof(Page).Assembly; type = type.BaseType)
                 foreach (var field in type.GetFields(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public
                     | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly))
                     if (typeof(Element).IsAssignableFrom(field.FieldType) && field.GetValue(page) is Element element && !names.ContainsKey(element))
