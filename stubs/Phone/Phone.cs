@@ -35,10 +35,12 @@ namespace Xamarin.Forms.Platform.Phone
     {
         public const string Help =
 @"commands, one a line:
-  show                  the page: title, toolbar, each view with a name or a text, list rows numbered [n]
-  tap NAME|TEXT [ROW]   tap a button, image button, tappable view or toolbar item (in list row ROW);
-                        with an alert or action sheet open, tap one of its buttons: tap OK
-  type NAME TEXT        type TEXT into an entry or editor (NAME or its placeholder)
+  show                  the page: title, toolbar items, each view that has a name or a text with its
+                        value, list rows numbered [n]; the Shell's flyout; an open alert
+  tap NAME|TEXT [ROW]   tap a button, image button, tappable view or toolbar item by its name or text
+                        (one in list row ROW: tap Cumpără 2); with an alert or action sheet open,
+                        tap one of its buttons: tap OK, tap Anulează
+  type NAME TEXT        type TEXT into an entry or editor (by name or placeholder), in one change
   pick NAME ITEM        pick ITEM in a picker
   date NAME yyyy-MM-dd  set a date picker
   toggle NAME           flip a switch or check box
@@ -67,7 +69,7 @@ namespace Xamarin.Forms.Platform.Phone
         public Phone(string dataFolder)
         {
             Directory.CreateDirectory(dataFolder);
-            Environment.SetEnvironmentVariable("GMA_PHONE_DATA", dataFolder);
+            Environment.SetEnvironmentVariable("GMA_PHONE_DATA", Path.GetFullPath(dataFolder));
             Current = this;
             console = Console.Out;
             output = new Output();
@@ -169,7 +171,6 @@ namespace Xamarin.Forms.Platform.Phone
             MessagingCenter.Subscribe<Page, ActionSheetArguments>(subscriber, Page.ActionSheetSignalName, (page, sheet) =>
                 Open(new Dialog("sheet", sheet.Title, null, new[] { sheet.Destruction }.Concat(sheet.Buttons ?? new string[0]).Concat(new[] { sheet.Cancel }),
                     answer => sheet.SetResult(answer))));
-            Network.Init();
         }
 
         internal void Load(Application application)
@@ -217,6 +218,11 @@ namespace Xamarin.Forms.Platform.Phone
                 return;
             }
             screen.Render();
+            if (dialogs.Count > 0 && verb != "show" && verb != "tap" && verb != "back")
+            {
+                Console.WriteLine(dialogs[dialogs.Count - 1].Waiting);
+                return;
+            }
             switch (verb)
             {
                 case "show": Show(); break;
@@ -325,7 +331,7 @@ namespace Xamarin.Forms.Platform.Phone
                     ?? dialog.Buttons.FirstOrDefault(b => string.Equals(b, target, StringComparison.OrdinalIgnoreCase));
                 if (button == null)
                 {
-                    Console.WriteLine("[phone] the " + dialog.Kind + " is open: " + string.Join(" or ", dialog.Buttons.Select(b => "tap " + b)));
+                    Console.WriteLine(dialog.Waiting);
                     return;
                 }
                 Answer(dialog, button);
@@ -461,6 +467,12 @@ namespace Xamarin.Forms.Platform.Phone
                 return;
             }
             var picked = rows[row - 1];
+            var cover = Cover(picked.View is ViewCell viewCell ? viewCell.View : picked.View as View);
+            if (cover != null)
+            {
+                Tap(cover);
+                return;
+            }
             switch (list)
             {
                 case ListView listView:
@@ -473,6 +485,20 @@ namespace Xamarin.Forms.Platform.Phone
                     Tap(picked.View);
                     break;
             }
+        }
+
+        /// <summary>The view with a tap gesture that covers the whole row, if any: the finger lands on it rather than on the row.</summary>
+        static View Cover(View view)
+        {
+            while (view != null && view.IsVisible)
+            {
+                if (view.GestureRecognizers.OfType<TapGestureRecognizer>().Any())
+                    return view;
+                var children = view is ContentView content ? new[] { content.Content }
+                    : view is Layout layout ? ((ILayoutController)layout).Children.OfType<View>().Where(v => v.IsVisible).ToArray() : new View[0];
+                view = children.Length == 1 ? children[0] : null;
+            }
+            return null;
         }
 
         void Tap(Element view)
@@ -582,6 +608,8 @@ namespace Xamarin.Forms.Platform.Phone
             public string Message { get; }
             public List<string> Buttons { get; }
             public Action<string> Answer { get; }
+
+            public string Waiting => "[phone] the " + Kind + " is open: " + string.Join(" or ", Buttons.Select(b => "tap " + b));
 
             public override string ToString() =>
                 "[" + Kind + "] " + string.Join(": ", new[] { Title, Message }.Where(t => !string.IsNullOrEmpty(t)))

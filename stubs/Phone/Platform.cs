@@ -193,12 +193,9 @@ namespace Xamarin.Forms.Platform.Phone
             {
                 if (e.EventName == "RequestStart")
                     Interlocked.Increment(ref inFlight);
-                else if (e.EventName == "RequestStop")
-                    Interlocked.Decrement(ref inFlight);
+                else if (e.EventName == "RequestStop" && Interlocked.Decrement(ref inFlight) < 0)
+                    Interlocked.Exchange(ref inFlight, 0);
             }
         }
-
-        /// <summary>Makes sure the counter listens.</summary>
-        public static void Init() { }
     }
 }

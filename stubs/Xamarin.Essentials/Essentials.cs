@@ -1,8 +1,8 @@
 // Stand-in for the phone services of Xamarin.Essentials (the served package's netstandard build
 // throws NotImplementedInReferenceAssembly for each of them). They act as the phone does: values
 // are kept in a file of the phone's data folder (GMA_PHONE_DATA), a URL that the app opens is shown
-// on the phone's screen (its console), and the phone (stubs/Phone) sets the network and the
-// installed build.
+// on the phone's screen (its console), the phone (stubs/Phone) sets the network, and the app's
+// head sets the installed version and build.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -138,7 +138,7 @@ namespace Xamarin.Essentials
         }
     }
 
-    /// <summary>The installed package's version name and code, set by the phone when it installs the app.</summary>
+    /// <summary>The installed package's version name and code, set by the app's head (as a manifest gives them).</summary>
     public static class AppInfo
     {
         public static string VersionString { get; set; } = "1.0";
