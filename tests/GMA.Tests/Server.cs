@@ -38,7 +38,8 @@ namespace GMA.Tests
             while ((line = process.StandardOutput.ReadLine()) != null && !line.Contains("Now listening on")) { }
             if (line == null)
                 throw new InvalidOperationException("the server did not start");
-            process.BeginOutputReadLine();
+            // The rest of its output is read and dropped, so the server never blocks on it.
+            System.Threading.Tasks.Task.Run(() => process.StandardOutput.ReadToEnd());
         }
 
         /// <summary>What the server holds now (its /_backend/state answer).</summary>
