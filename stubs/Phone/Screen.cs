@@ -54,6 +54,7 @@ namespace Xamarin.Forms.Platform.Phone
         readonly ConditionalWeakTable<Element, List<Row>> made = new ConditionalWeakTable<Element, List<Row>>();
         readonly ConditionalWeakTable<WebView, string> loaded = new ConditionalWeakTable<WebView, string>();
         List<Page> shown = new List<Page>();
+        Page main;
 
         public Application App { get; set; }
 
@@ -73,6 +74,11 @@ namespace Xamarin.Forms.Platform.Phone
         {
             if (App == null || App.MainPage == null)
                 return false;
+            // A new main page takes the whole screen, modal pages included, as the platform's SetPage does.
+            if (main != null && main != App.MainPage)
+                while (App.MainPage.Navigation.ModalStack.Count > 0)
+                    App.MainPage.Navigation.PopModalAsync(false);
+            main = App.MainPage;
             var rendered = new List<Page>();
             var chain = Chain(App.MainPage, rendered);
             foreach (var modal in App.MainPage.Navigation.ModalStack.ToList())
