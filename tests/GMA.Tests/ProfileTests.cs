@@ -31,21 +31,15 @@ namespace GMA.Tests
         static ImageSource QrImage() => PopupNavigation.Instance.PopupStack.Last().FindByName<Image>("Logo").Source;
 
         /// <summary>
-        /// The payload, among <paramref name="format"/> with each second from..to, whose QRCoder image
-        /// (level H, 20 pixels a module, quiet zones) is the one shown; null when none is.
+        /// Whether the image is QRCoder's (level H, 20 pixels a module, quiet zones) for the payload
+        /// <paramref name="format"/> with one of the seconds from..to.
         /// </summary>
-        static string Drawn(ImageSource image, string format, long from, long to)
+        static bool Draws(ImageSource image, string format, long from, long to)
         {
             using var shown = new MemoryStream();
             ((StreamImageSource)image).Stream(CancellationToken.None).Result.CopyTo(shown);
-            for (var second = from; second <= to; second++)
-            {
-                var payload = string.Format(format, second);
-                var png = new PngByteQRCode(new QRCodeGenerator().CreateQrCode(payload, QRCodeGenerator.ECCLevel.H)).GetGraphic(20, drawQuietZones: true);
-                if (png.SequenceEqual(shown.ToArray()))
-                    return payload;
-            }
-            return null;
+            return Enumerable.Range(0, (int)(to - from) + 1).Any(second => new PngByteQRCode(new QRCodeGenerator()
+                .CreateQrCode(string.Format(format, from + second), QRCodeGenerator.ECCLevel.H)).GetGraphic(20, drawQuietZones: true).SequenceEqual(shown.ToArray()));
         }
 
         [Fact]
@@ -146,10 +140,10 @@ namespace GMA.Tests
             phone.Do("tap Cod QR 1");
             var first = QrImage();
             Assert.Contains("[popup] PopUp", phone.Do("show"));
-            Assert.NotNull(Drawn(first, "MB-1-1100<time>{0}", from, Now));
+            Assert.True(Draws(first, "MB-1-1100<time>{0}", from, Now));
             Thread.Sleep(4000);
             Assert.NotSame(first, QrImage());
-            Assert.NotNull(Drawn(QrImage(), "MB-1-1100<time>{0}", from + 3, Now));
+            Assert.True(Draws(QrImage(), "MB-1-1100<time>{0}", from + 3, Now));
 
             Assert.StartsWith("[page] QrCode", phone.Do("tap Închide"));
             Assert.Empty(PopupNavigation.Instance.PopupStack);
@@ -203,7 +197,7 @@ namespace GMA.Tests
             var from = Now;
             phone.Do("tap Cod QR " + row);
             var first = QrImage();
-            Assert.NotNull(Drawn(first, payload, from, Now));
+            Assert.True(Draws(first, payload, from, Now));
             Thread.Sleep(4000);
             Assert.Equal(redrawn, !ReferenceEquals(first, QrImage()));
         }
