@@ -95,10 +95,7 @@ namespace GMA.Views
                         i++;
 
                     }
-                    // Index 1 selects the second gym, not the first; with a single gym the index
-                    // is out of range for the picker, so a one-gym result leaves nothing
-                    // preselected or throws, depending on the picker.
-                    GymName.SelectedIndex = 1;
+                    GymName.SelectedIndex = 0;
 
                     GymName.IsVisible = true;
                 }
