@@ -99,7 +99,7 @@ object Calendar(HttpContext ctx, GymData g, ClassData c, MemberData me)
         online_left_appointments = Math.Max(0, c.seats - c.attendees.Count),
         online_total_appointments = c.seats,
         has_seat = seat,
-        qr_code = seat && !c.is_online ? $"calendar_id={c.id}&member_id={me.id}" : null,
+        qr_code = seat && !c.is_online ? $"calendar_id={c.id}&member_id={me.id}" : "",
         c.has_waiting_list, c.is_online, c.host_url,
         description = c.description ?? "",
         g.display_seats_occupied, g.display_waiting_list_count,

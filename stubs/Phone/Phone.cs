@@ -43,6 +43,7 @@ namespace Xamarin.Forms.Platform.Phone
   type NAME TEXT        type TEXT into an entry or editor (by name or placeholder), in one change
   pick NAME ITEM        pick ITEM in a picker
   date NAME yyyy-MM-dd  set a date picker
+  time NAME HH:mm       set a time picker
   toggle NAME           flip a switch or check box
   item LIST ROW         tap row ROW of a list (LIST: its name, or ListView for the first list)
   refresh LIST          pull the list down to refresh it
@@ -230,6 +231,7 @@ namespace Xamarin.Forms.Platform.Phone
                 case "type": TypeText(rest); break;
                 case "pick": Pick(rest); break;
                 case "date": Date(rest); break;
+                case "time": Time(rest); break;
                 case "toggle": Toggle(rest); break;
                 case "item": Item(rest); break;
                 case "refresh": Refresh(rest); break;
@@ -424,6 +426,17 @@ namespace Xamarin.Forms.Platform.Phone
                 ((IElementController)picker).SetValueFromRenderer(DatePicker.DateProperty, date);
             else
                 Console.WriteLine("[phone] a date is yyyy-MM-dd");
+        }
+
+        void Time(string args)
+        {
+            var (name, text) = Split(args);
+            if (!(Need(name, s => s.Element is TimePicker, "time picker")?.Element is TimePicker picker))
+                return;
+            if (TimeSpan.TryParseExact(text.Trim(), "hh\\:mm", CultureInfo.InvariantCulture, out var time))
+                ((IElementController)picker).SetValueFromRenderer(TimePicker.TimeProperty, time);
+            else
+                Console.WriteLine("[phone] a time is HH:mm");
         }
 
         void Toggle(string name)
