@@ -59,7 +59,7 @@ namespace GMA.ViewModels
                 OnCanLoadMore = () =>
                 {
                     // pages stays 1 until the first response sets it from its pagination data.
-                    return page_no <= pages;
+                    return page_no < pages;
                 }
             };
             // Not awaited, so the constructor returns before any data arrives and bindings update

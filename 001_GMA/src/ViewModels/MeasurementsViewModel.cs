@@ -61,7 +61,7 @@ namespace GMA.ViewModels
                 {
                     // pages is 1 until the first response replaces it with the server's page
                     // count.
-                    return page_no <= pages;
+                    return page_no < pages;
                 }
             };
             // Reloads from page 1; a load already running (IsBusy) is left to finish instead.

@@ -70,7 +70,7 @@ namespace GMA.ViewModels
                 OnCanLoadMore = () =>
                 {
                     // pages holds 1 until the first page's pagination data arrives.
-                    return page_no <= pages;
+                    return page_no < pages;
                 }
             };
             // Not awaited, so the constructor returns before the dashboard and the list are

@@ -60,7 +60,7 @@ namespace GMA.ViewModels
                 OnCanLoadMore = () =>
                 {
                     // pages is 1 until the first response sets it.
-                    return page_no <= pages;
+                    return page_no < pages;
                 }
             };
 

@@ -69,7 +69,7 @@ namespace GMA.ViewModels
                 OnCanLoadMore = () =>
                 {
                     // pages is 1 until the first response sets it from its pagination data.
-                    return page_no <= pages;
+                    return page_no < pages;
                 }
             };
 
