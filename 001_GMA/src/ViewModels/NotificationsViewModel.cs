@@ -48,7 +48,7 @@ namespace GMA.ViewModels
                 OnCanLoadMore = () =>
                 {
                     // pages stays 1 until the first response sets it from its pagination data.
-                    return page_no <= pages;
+                    return page_no < pages;
                 }
             };
             // The RefreshView sets IsRefreshing when pulled and runs this command; it is cleared

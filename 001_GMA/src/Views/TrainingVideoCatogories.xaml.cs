@@ -56,10 +56,10 @@ namespace GMA.Views
                 },
                 OnCanLoadMore = () =>
                 {
-                    // Paging continues while page_no <= pages; page_no is incremented before each
+                    // Paging continues while page_no < pages; page_no is incremented before each
                     // fetch, so with pages = 3, pages 2 and 3 are requested and then loading stops
-                    // at page_no 4.
-                    return page_no <= pages;
+                    // at page_no 3.
+                    return page_no < pages;
                 }
             };
 

@@ -74,7 +74,7 @@ namespace GMA.Views
                 OnCanLoadMore = () =>
                 {
                     // return true as long as there are more items on server            
-                    return page_no <= pages;
+                    return page_no < pages;
                 }
             };
 
