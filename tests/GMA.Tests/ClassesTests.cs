@@ -10,15 +10,6 @@ namespace GMA.Tests
 {
     public class ClassesTests
     {
-        static TestPhone SignedIn()
-        {
-            var phone = new TestPhone();
-            phone.Do("type EmailEntry ana@example.com");
-            phone.Do("type PasswordEntry ana12345");
-            phone.Do("tap Autentificare");
-            return phone;
-        }
-
         static string Day(int offset) => DateTime.Today.AddDays(offset).ToString("yyyy-MM-dd");
 
         static JsonNode Class(Server server, int id) =>
@@ -32,7 +23,7 @@ namespace GMA.Tests
         public void J17_the_class_schedule_filters_reserves_cancels_and_opens_details_link_and_qr()
         {
             using var server = new Server();
-            using var phone = SignedIn();
+            using var phone = TestPhone.SignedIn();
             phone.Do("tap SchedulersButton");
 
             Assert.Contains("Picker ResourcePicker: Toate sălile [Toate sălile | Gym Floor | Studio | Spinning Room | Online]", phone.Do("show"));
@@ -67,7 +58,7 @@ namespace GMA.Tests
         public void J18_my_schedules_lists_bookings_cancels_one_and_opens_qr_and_personal_trainings()
         {
             using var server = new Server();
-            using var phone = SignedIn();
+            using var phone = TestPhone.SignedIn();
 
             phone.Do("tap MySchedulesButton");
             var screen = phone.Do("show");
@@ -87,7 +78,7 @@ namespace GMA.Tests
         public void J19_personal_trainings_lists_pt_schedules_and_opens_the_online_link()
         {
             using var server = new Server();
-            using var phone = SignedIn();
+            using var phone = TestPhone.SignedIn();
             phone.Do("tap MySchedulesButton");
 
             phone.Do("tap Antrenamente personale");
@@ -101,7 +92,7 @@ namespace GMA.Tests
         public void J20_training_videos_go_from_a_category_to_its_videos_to_the_player()
         {
             using var server = new Server();
-            using var phone = SignedIn();
+            using var phone = TestPhone.SignedIn();
 
             phone.Do("tap TrainingVideosButton");
             Assert.Contains("[1] Label: Warm-up", phone.Do("show"));
@@ -125,7 +116,7 @@ namespace GMA.Tests
         public void Reserving_a_class_tells_the_server_outcome(int id, string message, string list, bool holds)
         {
             using var server = new Server();
-            using var phone = SignedIn();
+            using var phone = TestPhone.SignedIn();
             phone.Do("tap SchedulersButton");
 
             Device.BeginInvokeOnMainThread(() => ((Schedulers)Shell.Current.CurrentPage).AddAttendeeToCalendar(id.ToString()));
@@ -145,7 +136,7 @@ namespace GMA.Tests
         public void Scrolling_a_list_loads_the_next_pages_up_to_the_last(string open, string then, string list, int first, int all)
         {
             using var server = new Server();
-            using var phone = SignedIn();
+            using var phone = TestPhone.SignedIn();
             phone.Do(open);
             if (then != "")
                 phone.Do(then);
@@ -163,7 +154,7 @@ namespace GMA.Tests
         public void A_video_link_becomes_the_player_url(int row, string url)
         {
             using var server = new Server();
-            using var phone = SignedIn();
+            using var phone = TestPhone.SignedIn();
             phone.Do("tap TrainingVideosButton");
             phone.Do("item ListView 1");
 

@@ -9,13 +9,6 @@ namespace GMA.Tests
 {
     public class HomeTests
     {
-        static string SignIn(TestPhone phone, string email, string password)
-        {
-            phone.Do("type EmailEntry " + email);
-            phone.Do("type PasswordEntry " + password);
-            return phone.Do("tap Autentificare");
-        }
-
         static string TokenOf(Server server, int memberId) =>
             (string)server.State()["tokens"].AsArray().Single(t => (int)t["member_id"] == memberId)["token"];
 
@@ -28,7 +21,7 @@ namespace GMA.Tests
             using var server = new Server();
             using var phone = new TestPhone();
 
-            Assert.Contains("[page] MainPage: Acasă", SignIn(phone, "ana@example.com", "ana12345"));
+            Assert.Contains("[page] MainPage: Acasă", phone.SignIn("ana@example.com", "ana12345"));
             var ana = server.State()["members"].AsArray().First(m => (string)m["email"] == "ana@example.com");
             var today = DateTime.Today;
             var monthCheckins = ana["check_ins"].AsArray().Count(c => today.AddDays((int)c["day"]).Month == today.Month && today.AddDays((int)c["day"]).Year == today.Year);
@@ -55,7 +48,7 @@ namespace GMA.Tests
             using var server = new Server(seed => seed["app_builds"].AsArray().Add(new JsonObject { ["platform"] = "android", ["build"] = "2", ["version"] = "1.1", ["day"] = -1 }));
             using var phone = new TestPhone();
 
-            Assert.Contains("[page] VersionInfo", SignIn(phone, "ana@example.com", "ana12345"));
+            Assert.Contains("[page] VersionInfo", phone.SignIn("ana@example.com", "ana12345"));
             Assert.Contains("Button UpdateBtn: Actualizează", phone.Do("show"));
             Assert.Contains("[browser] https://play.google.com/store/apps/details?id=com.companyname.gma", phone.Do("tap UpdateBtn"));
             Assert.Contains("[page] MainPage: Acasă", phone.Do("back"));
@@ -66,7 +59,7 @@ namespace GMA.Tests
         {
             using var server = new Server();
             using var phone = new TestPhone();
-            SignIn(phone, "ana@example.com", "ana12345");
+            phone.SignIn("ana@example.com", "ana12345");
             var gym = Gym(server, "irontemple");
 
             phone.Do("tap OpeningHoursTile");
@@ -89,7 +82,7 @@ namespace GMA.Tests
         {
             using var server = new Server();
             using var phone = new TestPhone();
-            SignIn(phone, "ana@example.com", "ana12345");
+            phone.SignIn("ana@example.com", "ana12345");
             var fitness = Gym(server, "irontemple")["subscription_categories"][0];
 
             phone.Do("menu subscription_types");
@@ -109,7 +102,7 @@ namespace GMA.Tests
         {
             using var server = new Server();
             using var phone = new TestPhone();
-            SignIn(phone, "ana@example.com", "ana12345");
+            phone.SignIn("ana@example.com", "ana12345");
 
             phone.Do("tap PaymentButton");
 
@@ -126,7 +119,7 @@ namespace GMA.Tests
         {
             using var server = new Server();
             using var phone = new TestPhone();
-            SignIn(phone, email, password);
+            phone.SignIn(email, password);
             var gym = Gym(server, subdomain);
 
             var info = phone.Do("tap OpeningHoursTile") + phone.Do("show");
@@ -156,7 +149,7 @@ namespace GMA.Tests
             });
             using var phone = new TestPhone();
 
-            var home = SignIn(phone, "ana@example.com", "ana12345");
+            var home = phone.SignIn("ana@example.com", "ana12345");
 
             Assert.Contains("[page] MainPage: Acasă", home);
             Assert.DoesNotContain("VersionInfo", home + phone.Do("show"));

@@ -8,15 +8,6 @@ namespace GMA.Tests
     /// <summary>The member's lists (J21–J26): memberships, check-ins, payments, measurements, the user manual, offline.</summary>
     public class ListsTests
     {
-        static TestPhone SignedIn(string email = "ana@example.com", string password = "ana12345")
-        {
-            var phone = new TestPhone();
-            phone.Do("type EmailEntry " + email);
-            phone.Do("type PasswordEntry " + password);
-            Assert.Contains("[page] MainPage", phone.Do("tap Autentificare"));
-            return phone;
-        }
-
         /// <summary>The rows of the list on the shown page, each row's views.</summary>
         static List<List<View>> Rows()
         {
@@ -31,7 +22,7 @@ namespace GMA.Tests
         public void J21_memberships_page_on_scrolling_colour_their_status_and_show_the_QR_code_where_they_have_one()
         {
             using var server = new Server(seed => seed["members"][0]["memberships"][0]["frozen"] = true);
-            using var phone = SignedIn();
+            using var phone = TestPhone.SignedIn();
 
             phone.Do("tap MembershipsTile");
             var screen = phone.Do("show");
@@ -51,7 +42,7 @@ namespace GMA.Tests
         public void J22_check_ins_page_on_scrolling_with_the_class_name_or_the_no_class_text()
         {
             using var server = new Server();
-            using var phone = SignedIn();
+            using var phone = TestPhone.SignedIn();
 
             phone.Do("tap CheckinsTile");
             var screen = phone.Do("show");
@@ -67,7 +58,7 @@ namespace GMA.Tests
         public void J23_payments_open_the_invoice_and_a_recurrent_payment_is_cancelled_after_Yes()
         {
             using var server = new Server();
-            using var phone = SignedIn();
+            using var phone = TestPhone.SignedIn();
             var token = server.State()["tokens"][0]["token"].ToString();
 
             phone.Do("tap MemberPaymentsTile");
@@ -94,7 +85,7 @@ namespace GMA.Tests
         public void J24_measurement_cards_show_the_members_values_and_a_tapped_card_opens()
         {
             using var server = new Server();
-            using var phone = SignedIn();
+            using var phone = TestPhone.SignedIn();
 
             phone.Do("tap MeasurementsTile");
             var screen = phone.Do("show");
@@ -115,7 +106,7 @@ namespace GMA.Tests
         public void J25_the_user_manual_shows_the_help_page()
         {
             using var server = new Server();
-            using var phone = SignedIn();
+            using var phone = TestPhone.SignedIn();
 
             phone.Do("menu user_manual");
 
@@ -126,7 +117,7 @@ namespace GMA.Tests
         public void J26_offline_a_list_shown_before_comes_from_the_cache_and_sign_in_shows_the_toast()
         {
             using var server = new Server();
-            using (var phone = SignedIn())
+            using (var phone = TestPhone.SignedIn())
             {
                 phone.Do("tap MembershipsTile");
                 phone.Do("back");
@@ -155,7 +146,7 @@ namespace GMA.Tests
         public void The_recurrent_payments_button_shows_only_when_the_dashboard_says_so()
         {
             using var server = new Server(seed => seed["members"][0]["recurrent_payments"].AsArray().Clear());
-            using var phone = SignedIn();
+            using var phone = TestPhone.SignedIn();
 
             phone.Do("tap MemberPaymentsTile");
             var screen = phone.Do("show");
@@ -176,7 +167,7 @@ namespace GMA.Tests
         public void Paging_stops_at_the_last_page(string tile, int total)
         {
             using var server = new Server();
-            using var phone = SignedIn();
+            using var phone = TestPhone.SignedIn();
             phone.Do("tap " + tile);
             phone.Do("scroll ListView");
             Assert.Contains($"ListView: {total} rows", phone.Do("show"));
@@ -194,7 +185,7 @@ namespace GMA.Tests
         public void Offline_a_list_comes_from_the_cache_or_without_one_goes_back_to_sign_in()
         {
             using var server = new Server();
-            using var phone = SignedIn();
+            using var phone = TestPhone.SignedIn();
             phone.Do("tap CheckinsTile");
             phone.Do("back");
             phone.Do("network off");

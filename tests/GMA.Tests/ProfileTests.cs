@@ -13,15 +13,6 @@ namespace GMA.Tests
 {
     public class ProfileTests
     {
-        static TestPhone SignedIn(string email, string password)
-        {
-            var phone = new TestPhone();
-            phone.Do("type EmailEntry " + email);
-            phone.Do("type PasswordEntry " + password);
-            phone.Do("tap Autentificare");
-            return phone;
-        }
-
         static System.Text.Json.Nodes.JsonNode Member(Server server, int id) =>
             server.State()["members"].AsArray().Single(m => (int)m["id"] == id);
 
@@ -46,7 +37,7 @@ namespace GMA.Tests
         public void J12_Profile_shows_the_member_sends_changes_keeps_push_and_theme_and_deletes_the_account()
         {
             using var server = new Server();
-            using var phone = SignedIn("dan@example.com", "dan12345");
+            using var phone = TestPhone.SignedIn("dan@example.com", "dan12345");
             phone.Do("menu user_profile");
 
             var screen = phone.Do("show");
@@ -90,7 +81,7 @@ namespace GMA.Tests
         public void J13_Change_password_sets_the_new_one_on_the_server_and_leads_to_Login()
         {
             using var server = new Server();
-            using var phone = SignedIn("dan@example.com", "dan12345");
+            using var phone = TestPhone.SignedIn("dan@example.com", "dan12345");
             phone.Do("menu user_profile");
             Assert.Contains("[page] UpdatePassword", phone.Do("tap Schimbă parola"));
 
@@ -113,7 +104,7 @@ namespace GMA.Tests
         public void J14_Notifications_first_page_next_page_at_the_end_and_pull_to_refresh()
         {
             using var server = new Server();
-            using var phone = SignedIn("ana@example.com", "ana12345");
+            using var phone = TestPhone.SignedIn("ana@example.com", "ana12345");
             phone.Do("menu notifications");
 
             var screen = phone.Do("show");
@@ -129,7 +120,7 @@ namespace GMA.Tests
         public void J16_QR_code_lists_the_codes_draws_the_chosen_one_on_the_timer_and_sets_the_brightness()
         {
             using var server = new Server();
-            using var phone = SignedIn("ana@example.com", "ana12345");
+            using var phone = TestPhone.SignedIn("ana@example.com", "ana12345");
             Assert.Contains("[brightness] 0.5", phone.Do("tap QrCodeButton"));
 
             var screen = phone.Do("show");
@@ -154,7 +145,7 @@ namespace GMA.Tests
         public void Password_checks_tell_missing_and_different_passwords_and_show_the_servers_refusal()
         {
             using var server = new Server();
-            using var phone = SignedIn("dan@example.com", "dan12345");
+            using var phone = TestPhone.SignedIn("dan@example.com", "dan12345");
             phone.Do("menu user_profile");
             phone.Do("tap Schimbă parola");
 
@@ -191,7 +182,7 @@ namespace GMA.Tests
                 seed["gyms"][0]["set_timer_on_qr"] = timer;
                 seed["members"][0]["has_associated_account"] = associated;
             });
-            using var phone = SignedIn("ana@example.com", "ana12345");
+            using var phone = TestPhone.SignedIn("ana@example.com", "ana12345");
             phone.Do("tap QrCodeButton");
 
             var from = Now;

@@ -7,12 +7,8 @@ namespace GMA.Tests
     /// <summary>J1–J6 and J15: start, sign in, language, forgot password, find a gym, logout, push.</summary>
     public class SignInTests
     {
-        static void SignIn(TestPhone phone, string email, string password)
-        {
-            phone.Do("type EmailEntry " + email);
-            phone.Do("type PasswordEntry " + password);
-            Assert.StartsWith("[page] MainPage: Acasă", phone.Do("tap Autentificare"));
-        }
+        static void SignIn(TestPhone phone, string email, string password) =>
+            Assert.StartsWith("[page] MainPage: Acasă", phone.SignIn(email, password));
 
         [Fact]
         public void J1_start_opens_Login_then_the_Shell_and_Login_again_once_the_server_forgets_the_token()

@@ -23,6 +23,22 @@ namespace GMA.Tests
         /// <summary>Does one typed command; what the phone printed for it.</summary>
         public string Do(string command) => Phone.Do(command);
 
+        /// <summary>Types a member's email and password on Login and taps it; what the phone printed for the tap.</summary>
+        public string SignIn(string email = "ana@example.com", string password = "ana12345")
+        {
+            Do("type EmailEntry " + email);
+            Do("type PasswordEntry " + password);
+            return Do("tap Autentificare");
+        }
+
+        /// <summary>A fresh phone on which the member has signed in.</summary>
+        public static TestPhone SignedIn(string email = "ana@example.com", string password = "ana12345")
+        {
+            var phone = new TestPhone();
+            phone.SignIn(email, password);
+            return phone;
+        }
+
         public void Restart()
         {
             Phone.Dispose();
