@@ -38,13 +38,11 @@ namespace OneSignalSDK.Xamarin
 
         internal static void Reset() => Default = new OneSignal();
 
-        public string AppId { get; private set; }
-
         public bool PushEnabled { get; set; }
 
         public event NotificationOpenedDelegate NotificationOpened;
 
-        public void Initialize(string appId) => AppId = appId;
+        public void Initialize(string appId) { }
 
         public void PromptForPushNotificationsWithUserResponse() { }
 
@@ -53,11 +51,7 @@ namespace OneSignalSDK.Xamarin
         {
             get
             {
-                var dir = Environment.GetEnvironmentVariable("GMA_PHONE_DATA");
-                if (string.IsNullOrEmpty(dir))
-                    dir = Path.Combine(Path.GetTempPath(), "gma-phone");
-                Directory.CreateDirectory(dir);
-                var file = Path.Combine(dir, "onesignal_device_id.txt");
+                var file = Path.Combine(global::Xamarin.Essentials.FileSystem.AppDataDirectory, "onesignal_device_id.txt");
                 if (!File.Exists(file))
                     File.WriteAllText(file, Guid.NewGuid().ToString());
                 return new PushSubscriptionState { userId = File.ReadAllText(file).Trim() };

@@ -86,10 +86,10 @@ namespace Xamarin.Forms.Platform.Phone
         }
 
         /// <summary>How long a command may keep the app busy before the phone answers anyway.</summary>
-        public TimeSpan IdleLimit { get; set; } = TimeSpan.FromSeconds(20);
+        static readonly TimeSpan IdleLimit = TimeSpan.FromSeconds(20);
 
         /// <summary>True once the user has typed quit.</summary>
-        public bool Quit { get; private set; }
+        bool Quit { get; set; }
 
         /// <summary>The screen's brightness, 0 to 1.</summary>
         public float Brightness

@@ -56,7 +56,6 @@ namespace Rg.Plugins.Popup.Services
     public interface IPopupNavigation
     {
         IReadOnlyList<PopupPage> PopupStack { get; }
-        event EventHandler<PopupNavigationEventArgs> Pushed;
         event EventHandler<PopupNavigationEventArgs> Popped;
         Task PushAsync(PopupPage page, bool animate = true);
         Task PopAsync(bool animate = true);
@@ -77,13 +76,11 @@ namespace Rg.Plugins.Popup.Services
 
             public IReadOnlyList<PopupPage> PopupStack => stack;
 
-            public event EventHandler<PopupNavigationEventArgs> Pushed;
             public event EventHandler<PopupNavigationEventArgs> Popped;
 
             public Task PushAsync(PopupPage page, bool animate = true)
             {
                 stack.Add(page);
-                Pushed?.Invoke(this, new PopupNavigationEventArgs(page, animate));
                 return Task.CompletedTask;
             }
 

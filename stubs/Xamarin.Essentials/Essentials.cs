@@ -147,7 +147,7 @@ namespace Xamarin.Essentials
 
     public static class VersionTracking
     {
-        public static void Track() => Store.Set("preferences", "VersionTracking.Build", AppInfo.BuildString);
+        public static void Track() { }
 
         public static string CurrentVersion => AppInfo.VersionString;
 

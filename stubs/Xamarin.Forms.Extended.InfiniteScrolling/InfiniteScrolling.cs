@@ -16,10 +16,6 @@ namespace Xamarin.Forms.Extended
 
     public class InfiniteScrollCollection<T> : ObservableCollection<T>, IInfiniteScrollLoader
     {
-        public InfiniteScrollCollection() { }
-
-        public InfiniteScrollCollection(IEnumerable<T> items) : base(items) { }
-
         public Func<Task<IEnumerable<T>>> OnLoadMore { get; set; }
 
         public Func<bool> OnCanLoadMore { get; set; }
