@@ -1,5 +1,6 @@
 using System;
 using System.Globalization;
+using System.Threading.Tasks;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -23,11 +24,19 @@ namespace GMA
         public App()
         {
             InitializeComponent();
+            Start();
+        }
 
-            SetLang();
-            GetToken();
-            GetPushNotificationSettings();
-            LoadTheme();
+        /// <summary>
+        /// Reads the saved language, token, push setting and theme, each read finished before the
+        /// next (the theme's label is compared in the saved language), then shows the first page.
+        /// </summary>
+        async void Start()
+        {
+            await SetLang();
+            await GetToken();
+            await GetPushNotificationSettings();
+            await LoadTheme();
 
             OneSignal.Default.Initialize("YOUR_ONESIGNAL_APP_ID");
             OneSignal.Default.PromptForPushNotificationsWithUserResponse();
@@ -76,7 +85,7 @@ namespace GMA
             }
         }
 
-        public async void LoadTheme()
+        public async Task LoadTheme()
         {
 
             string theme_mode = await SecureStorage.GetAsync("theme_mode");
@@ -101,7 +110,7 @@ namespace GMA
         }
 
 
-        public async void SetLang()
+        public async Task SetLang()
         {
 
             string l = await SecureStorage.GetAsync("lang");
@@ -116,7 +125,7 @@ namespace GMA
 
         }
 
-        public async void GetPushNotificationSettings()
+        public async Task GetPushNotificationSettings()
         {
             string pus = await SecureStorage.GetAsync("allowPushNotifications");
             if (pus != null)
@@ -127,7 +136,7 @@ namespace GMA
             }
         }
 
-        public async void GetToken()
+        public async Task GetToken()
         {
             token = await AuthToken.GetToken();
         }

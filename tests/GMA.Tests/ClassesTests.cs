@@ -106,6 +106,24 @@ namespace GMA.Tests
             Assert.Contains("WebView mediaElement: https://player.vimeo.com/video/70000502?autoplay=1", screen);
         }
 
+        [Fact]
+        public void The_class_schedule_opens_on_all_rooms_when_the_saved_room_is_gone()
+        {
+            var first = new Server();
+            using var phone = TestPhone.SignedIn();
+            phone.Do("tap SchedulersButton");
+            phone.Do("pick ResourcePicker Studio");
+            first.Dispose();
+            using var server = new Server(seed => seed["gyms"][0]["resources"].AsArray().RemoveAt(1));
+            phone.Restart();
+            phone.SignIn();
+
+            var screen = phone.Do("tap SchedulersButton") + phone.Do("show");
+
+            Assert.Contains("Picker ResourcePicker: Toate sălile [Toate sălile | Gym Floor | Spinning Room | Online]", screen);
+            Assert.Equal(15, Rows(screen, "CalendarView"));
+        }
+
         // Class 111 has seats, 106 is full with a waiting list, 110 full without one, 108 ana booked, 999 is no class.
         [Theory]
         [InlineData(111, "Rezervarea ta a fost confirmată.", "attendees", true)]

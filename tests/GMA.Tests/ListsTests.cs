@@ -128,6 +128,13 @@ namespace GMA.Tests
                 Assert.Contains("[toast] Te rugăm să verifici conexiunea la internet.", screen);
                 Assert.Contains("ListView: 15 rows", screen);
                 Assert.Contains("[1] Label: Activ", screen);
+
+                // Offline, the last member signed in gets in again with her own password alone.
+                phone.Do("network on");
+                phone.Do("menu logout");
+                phone.Do("network off");
+                Assert.DoesNotContain("[page] MainPage", phone.SignIn("ana@example.com", "ana54321"));
+                Assert.Contains("[page] MainPage", phone.SignIn());
             }
             using (var phone = new TestPhone())
             {
@@ -178,6 +185,53 @@ namespace GMA.Tests
 
             Assert.DoesNotContain("[crash]", screen);
             Assert.Contains($"ListView: {total} rows", screen);
+        }
+
+        /// <summary>Offline, a page of a list that was never fetched signs out, as its first page does.</summary>
+        [Theory]
+        [InlineData("tap MembershipsTile", "", "ListView")]
+        [InlineData("tap CheckinsTile", "", "ListView")]
+        [InlineData("tap MemberPaymentsTile", "", "ListView")]
+        [InlineData("tap MeasurementsTile", "", "ListView")]
+        [InlineData("menu notifications", "", "ListView")]
+        [InlineData("tap SchedulersButton", "", "CalendarView")]
+        [InlineData("tap TrainingVideosButton", "", "TrainingVideoCategoryView")]
+        [InlineData("tap TrainingVideosButton", "item ListView 1", "TrainingVideoView")]
+        public void Offline_scrolling_to_a_page_never_fetched_goes_back_to_sign_in(string open, string then, string list)
+        {
+            using var server = new Server();
+            using var phone = TestPhone.SignedIn();
+            phone.Do(open);
+            if (then != "")
+                phone.Do(then);
+            phone.Do("network off");
+
+            var screen = phone.Do("scroll " + list);
+
+            Assert.DoesNotContain("[crash]", screen);
+            Assert.Contains("[toast] Sesiunea a expirat. Te rugăm să te autentifici din nou.", screen);
+            Assert.Contains("[page] Login", screen);
+        }
+
+        /// <summary>A reload refused by the server (it no longer knows the token) signs out.</summary>
+        [Theory]
+        [InlineData("tap QrCodeButton", "refresh qr_code_list")]
+        [InlineData("tap TrainingVideosButton\nitem ListView 1", "refresh TrainingVideoView")]
+        [InlineData("tap MemberPaymentsTile", "tap Plăți recurente")]
+        public void A_reload_with_a_token_the_server_forgot_goes_back_to_sign_in(string open, string reload)
+        {
+            var first = new Server();
+            using var phone = TestPhone.SignedIn();
+            foreach (var command in open.Split('\n'))
+                phone.Do(command);
+            first.Dispose();
+            using var server = new Server();
+
+            var screen = phone.Do(reload);
+
+            Assert.DoesNotContain("[crash]", screen);
+            Assert.Contains("[toast] Sesiunea a expirat. Te rugăm să te autentifici din nou.", screen);
+            Assert.Contains("[page] Login", screen);
         }
 
         /// <summary>Offline, a list comes from the cache when it was fetched in the last day; without one the app signs out.</summary>

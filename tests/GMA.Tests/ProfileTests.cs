@@ -68,9 +68,12 @@ namespace GMA.Tests
 
             phone.Do("menu user_profile");
             Assert.Contains("[alert] Șterge contul", phone.Do("tap delete_portal_button"));
-            Assert.Contains("[page] Login", phone.Do("tap Da"));
+            // The server's message is read on the profile before Login opens.
+            var deleted = phone.Do("tap Da");
+            Assert.Contains("[alert] Info: Contul tău a fost șters. [OK]", deleted);
+            Assert.DoesNotContain("[page] Login", deleted);
             Assert.True((bool)Member(server, 5)["deleted"]);
-            phone.Do("tap OK");
+            Assert.Contains("[page] Login", phone.Do("tap OK"));
             phone.Do("type EmailEntry dan@example.com");
             phone.Do("type PasswordEntry dan12345");
             phone.Do("tap Autentificare");
@@ -90,9 +93,9 @@ namespace GMA.Tests
             var shown = phone.Do("tap Schimbă parola");
 
             Assert.Contains("[alert] Info: Parola a fost schimbată. Te rugăm să te autentifici cu noua parolă. [OK]", shown);
-            Assert.Contains("[page] Login", shown);
+            Assert.DoesNotContain("[page] Login", shown);
             Assert.Equal("nou12345", (string)Member(server, 5)["password"]);
-            phone.Do("tap OK");
+            Assert.Contains("[page] Login", phone.Do("tap OK"));
             phone.Do("type PasswordEntry dan12345");
             phone.Do("tap Autentificare");
             Assert.Contains("Label LoginFailed: Emailul sau parola sunt incorecte.", phone.Do("show"));
@@ -136,13 +139,18 @@ namespace GMA.Tests
             Assert.NotSame(first, QrImage());
             Assert.True(Draws(QrImage(), "MB-1-1100<time>{0}", from + 3, Now));
 
+            var logo = PopupNavigation.Instance.PopupStack.Last().FindByName<Image>("Logo");
+            var shown = logo.Source;
             Assert.StartsWith("[page] QrCode", phone.Do("tap Închide"));
             Assert.Empty(PopupNavigation.Instance.PopupStack);
+            // A closed popup is redrawn no more.
+            Thread.Sleep(4000);
+            Assert.Same(shown, logo.Source);
             Assert.Contains("[brightness] 0.4", phone.Do("back"));
         }
 
         [Fact]
-        public void Password_checks_tell_missing_and_different_passwords_and_show_the_servers_refusal()
+        public void Password_checks_tell_missing_emptied_and_different_passwords_before_any_call()
         {
             using var server = new Server();
             using var phone = TestPhone.SignedIn("dan@example.com", "dan12345");
@@ -159,10 +167,10 @@ namespace GMA.Tests
             phone.Do("tap OK");
             Assert.Equal("dan12345", (string)Member(server, 5)["password"]);
 
-            // Emptied entries pass the app's checks; the server refuses them with its own text.
+            // Emptied entries are missing ones too.
             phone.Do("type Password");
             phone.Do("type PasswordConfirmation");
-            Assert.Contains("[alert] Info: Parola nu poate fi goală [OK]", phone.Do("tap Schimbă parola"));
+            Assert.Contains("[alert] Info: Te rugăm să introduci parola. [OK]", phone.Do("tap Schimbă parola"));
             Assert.Equal("dan12345", (string)Member(server, 5)["password"]);
             phone.Do("tap OK");
             Assert.StartsWith("[page] UpdatePassword", phone.Do("show"));

@@ -89,6 +89,11 @@ namespace GMA.Tests
             using var phone = new TestPhone();
 
             phone.Do("tap Ai uitat parola?");
+            // Offline the gyms can't be looked up: the picker stays hidden.
+            phone.Do("network off");
+            Assert.DoesNotContain("[crash]", phone.Do("type RecoverEmailEntry ana@example.com"));
+            phone.Do("network on");
+            phone.Do("type RecoverEmailEntry ana@example.co");
             phone.Do("type RecoverEmailEntry ana@example.com");
             Assert.Contains("Picker GymName: Iron Temple Gym [Iron Temple Gym | FitZone Bucharest]", phone.Do("show"));
             var reset = phone.Do("tap Resetează parola");

@@ -52,8 +52,13 @@ namespace GMA.Api
                 try
                 {
                     // Any failure reading the cached response is turned into null, the same result
-                    // as a failed network call.
-                    var request = Current.Get<HttpResponseMessage>(URL);
+                    // as a failed network call. Only the email and password that signed in last on
+                    // this phone get the cached reply, whose body (the token) is kept as text.
+                    if (email != await SecureStorage.GetAsync("email") || password != await SecureStorage.GetAsync("password"))
+                    {
+                        return null;
+                    }
+                    var request = new HttpResponseMessage(HttpStatusCode.OK) { Content = new StringContent(Current.Get<string>(URL)) };
                     return request;
                 }
                 catch { return null; }
@@ -75,9 +80,12 @@ namespace GMA.Api
                     }
                     var requestContent = new StringContent(JsonConvert.SerializeObject(login_data), Encoding.UTF8, "application/json");
                     var response = await _client.PostAsync(URL, requestContent);
-                    // The cache key is the token URL alone, so only one login response is kept,
-                    // whatever the email or gym. It expires one day after this write.
-                    Current.Add<HttpResponseMessage>(URL, response, TimeSpan.FromDays(1));
+                    // The cache key is the token URL alone, so only the last successful sign-in's
+                    // reply is kept, whatever the gym. It expires one day after this write.
+                    if (response.IsSuccessStatusCode)
+                    {
+                        Current.Add<string>(URL, await response.Content.ReadAsStringAsync(), TimeSpan.FromDays(1));
+                    }
 
                     return response;
                 }
@@ -679,12 +687,12 @@ namespace GMA.Api
 
         /// <summary>
         /// This call sends no Authorization header, even though a token is read. The email goes in
-        /// the query with no encoding and is part of the cache key.
+        /// the query URL-encoded and is part of the cache key.
         /// </summary>
         public async static Task<SubdomainList> GetSubdomains(string email_address)
         {
             SetAppId();
-            string URL = Constants.BASE_PATH + "users/get_subdomains?email=" + email_address;
+            string URL = Constants.BASE_PATH + "users/get_subdomains?email=" + WebUtility.UrlEncode(email_address);
             string token = await AuthToken.GetToken();
             HttpClientHandler clientHandler = new HttpClientHandler();
             if (Xamarin.Essentials.Connectivity.NetworkAccess != NetworkAccess.Internet && !Current.IsExpired(URL))
@@ -844,7 +852,7 @@ namespace GMA.Api
         /// </summary>
         public async static Task<Account> SearchGym(string gymName)
         {
-            string URL = Constants.BASE_PATH + "v2/accounts/search_gym?gym_name=" + gymName;
+            string URL = Constants.BASE_PATH + "v2/accounts/search_gym?gym_name=" + WebUtility.UrlEncode(gymName);
             var token = await AuthToken.GetToken();
             HttpClientHandler clientHandler = new HttpClientHandler();
             try
@@ -867,7 +875,7 @@ namespace GMA.Api
         /// </summary>
         public async static Task<List<Account>> SearchGymList(string gymName)
         {
-            string URL = Constants.BASE_PATH + "v2/accounts/search_gyms_by_code?gym_name=" + gymName;
+            string URL = Constants.BASE_PATH + "v2/accounts/search_gyms_by_code?gym_name=" + WebUtility.UrlEncode(gymName);
             var token = await AuthToken.GetToken();
             HttpClientHandler clientHandler = new HttpClientHandler();
             try
@@ -887,14 +895,14 @@ namespace GMA.Api
 
         public async static Task<ForgotPasswordModel> ResetPassword(string email, string gym_name)
         {
-            // The email and optional gym name are appended raw. A null gym name leaves the
+            // The email and optional gym name are URL-encoded. A null gym name leaves the
             // parameter out, but an empty one adds "&gym_name=".
-            string URL = Constants.BASE_PATH + "v2/pus/forgot_password?email=" + email;
+            string URL = Constants.BASE_PATH + "v2/pus/forgot_password?email=" + WebUtility.UrlEncode(email);
             var token = await AuthToken.GetToken();
             HttpClientHandler clientHandler = new HttpClientHandler();
             if(gym_name != null)
             {
-                URL += "&gym_name=" + gym_name;
+                URL += "&gym_name=" + WebUtility.UrlEncode(gym_name);
             }
             try
             {

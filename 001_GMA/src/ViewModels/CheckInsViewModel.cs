@@ -52,6 +52,13 @@ namespace GMA.ViewModels
                     // so the first scroll asks for page 2.
                     page_no++;
                     CheckInList listPost = await RESTApi.GetCheckIns(page_no);
+                    // A null list or null response is an expired session, as on the first page.
+                    if (listPost == null || listPost.response == null)
+                    {
+                        Application.Current.MainPage = new Views.Login();
+                        Acr.UserDialogs.UserDialogs.Instance.Toast(AppResources.SessionExpired, TimeSpan.FromSeconds(15));
+                        return new List<CheckIn>();
+                    }
                     List<CheckIn> posts = new List<CheckIn>(listPost.response);
                     IsBusy = false;
                     return posts;

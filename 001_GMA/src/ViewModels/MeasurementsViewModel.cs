@@ -53,6 +53,13 @@ namespace GMA.ViewModels
                     // With pages = 3, the first scroll fetches page 2.
                     page_no++;
                     MeasurementList listPost = await RESTApi.GetMeasurements(page_no);
+                    // A null list or null response is an expired session, as on the first page.
+                    if (listPost == null || listPost.response == null)
+                    {
+                        Application.Current.MainPage = new Views.Login();
+                        Acr.UserDialogs.UserDialogs.Instance.Toast(AppResources.SessionExpired, TimeSpan.FromSeconds(15));
+                        return new List<Measurement>();
+                    }
                     List<Measurement> posts = new List<Measurement>(listPost.response);
                     IsBusy = false;
                     return posts;

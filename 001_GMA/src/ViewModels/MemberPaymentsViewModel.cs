@@ -63,6 +63,13 @@ namespace GMA.ViewModels
                     // so the first scroll asks for page 2.
                     page_no++;
                     MemberPaymentList listPost = await RESTApi.GetMemberPayments(page_no);
+                    // A null list or null response is an expired session, as on the first page.
+                    if (listPost == null || listPost.response == null)
+                    {
+                        Application.Current.MainPage = new Views.Login();
+                        Acr.UserDialogs.UserDialogs.Instance.Toast(AppResources.SessionExpired, TimeSpan.FromSeconds(15));
+                        return new List<MemberPayment>();
+                    }
                     List<MemberPayment> posts = new List<MemberPayment>(listPost.response);
                     IsBusy = false;
                     return posts;
@@ -85,7 +92,7 @@ namespace GMA.ViewModels
             // The dashboard is fetched first, so HasRecurrentPayment is set before the payment
             // list request starts.
             Dashboard dashboard = await RESTApi.GetDashboard();
-            HasRecurrentPayment = dashboard.has_recurrent_payments;
+            HasRecurrentPayment = dashboard != null && dashboard.has_recurrent_payments;
 
             MemberPaymentList listPost = await RESTApi.GetMemberPayments(1);
             // A null list or null response is taken as an expired session. The user returns to

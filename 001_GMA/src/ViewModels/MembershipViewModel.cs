@@ -53,6 +53,13 @@ namespace GMA.ViewModels
                     // With pages = 2, the first scroll fetches page 2.
                     page_no++;
                     MembershipList listPost = await RESTApi.GetMemberships(page_no);
+                    // A null list or null response is an expired session, as on the first page.
+                    if (listPost == null || listPost.response == null)
+                    {
+                        Application.Current.MainPage = new Views.Login();
+                        Acr.UserDialogs.UserDialogs.Instance.Toast(AppResources.SessionExpired, TimeSpan.FromSeconds(15));
+                        return new List<Membership>();
+                    }
                     List<Membership> posts = new List<Membership>(listPost.response);
                     IsBusy = false;
                     return posts;

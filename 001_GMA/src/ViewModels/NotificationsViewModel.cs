@@ -42,6 +42,13 @@ namespace GMA.ViewModels
                     // so the first scroll asks for page 2.
                     page_no++;
                     NotificationList listPost = await RESTApi.GetNotifications(page_no);
+                    // A null list or null response is an expired session, as on the first page.
+                    if (listPost == null || listPost.response == null)
+                    {
+                        Application.Current.MainPage = new Views.Login();
+                        Acr.UserDialogs.UserDialogs.Instance.Toast(AppResources.SessionExpired, TimeSpan.FromSeconds(15));
+                        return new List<Notification>();
+                    }
                     List<Notification> posts = new List<Notification>(listPost.response);
                     return posts;
                 },

@@ -62,6 +62,13 @@ namespace GMA.ViewModels
                     // which is page 2.
                     page_no++;
                     RecurrentPaymentList listPost = await RESTApi.GetRecurrentPayments(page_no);
+                    // A null list or null response is an expired session, as on the first page.
+                    if (listPost == null || listPost.response == null)
+                    {
+                        Application.Current.MainPage = new Views.Login();
+                        Acr.UserDialogs.UserDialogs.Instance.Toast(AppResources.SessionExpired, TimeSpan.FromSeconds(15));
+                        return new List<RecurrentPayment>();
+                    }
                     List<RecurrentPayment> recurrentPayments = new List<RecurrentPayment>(listPost.response);
                     IsBusy = false;
                     return recurrentPayments;
@@ -83,6 +90,14 @@ namespace GMA.ViewModels
 
             // Requests page_no, which is still 1 at construction, so this loads the first page.
             RecurrentPaymentList listPost = await RESTApi.GetRecurrentPayments(page_no);
+            // A null list or null response is taken as an expired session. The user returns to
+            // login with a 15-second toast.
+            if (listPost == null || listPost.response == null)
+            {
+                Application.Current.MainPage = new Views.Login();
+                Acr.UserDialogs.UserDialogs.Instance.Toast(AppResources.SessionExpired, TimeSpan.FromSeconds(15));
+                return;
+            }
             List<RecurrentPayment> recurrentPayments = new List<RecurrentPayment>(listPost.response);
             pages = listPost.pagination.pages;
             Items.AddRange(recurrentPayments);

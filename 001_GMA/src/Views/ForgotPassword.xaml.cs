@@ -79,9 +79,14 @@ namespace GMA.Views
                 GymLoader.IsVisible = true;
 
                 // Every keystroke that forms a valid address starts a new lookup; responses can
-                // arrive out of order, and the last one to finish decides the picker contents.
+                // arrive out of order, so a reply for an address typed over since is dropped.
                 subdomainList = await RESTApi.GetSubdomains(email);
-                if (subdomainList.subdomains.Count > 0)
+                if (entry.Text != email)
+                {
+                    GymLoader.IsVisible = false;
+                    return;
+                }
+                if (subdomainList != null && subdomainList.subdomains.Count > 0)
                 {
                     GymName.Items.Clear();
                     var i = 0;
@@ -112,7 +117,7 @@ namespace GMA.Views
 
         public bool IsValidEmail(string emailaddress)
         {
-            string pattern = @"^([0-9a-zA-Z]([\+\-_\.][0-9a-zA-Z]+)*)+@(([0-9a-zA-Z][-\w]*[0-9a-zA-Z]*\.)+[a-zA-Z0-9]{2,17})$";
+            string pattern = @"^([0-9a-zA-Z]+([\+\-_\.][0-9a-zA-Z]+)*)@(([0-9a-zA-Z][-\w]*\.)+[a-zA-Z0-9]{2,17})$";
             // Throws ArgumentNullException when the entry text is null.
             return Regex.IsMatch(emailaddress, pattern);
         }

@@ -181,8 +181,7 @@ namespace GMA.Views
 
         /// <summary>
         /// Fires on every keystroke; once the text matches the email pattern each further change
-        /// starts another lookup, and a slower earlier reply can overwrite the picker after a newer
-        /// one.
+        /// starts another lookup, and a reply for an address typed over since is dropped.
         /// </summary>
         private async void EmailEntry_TextChanged(object sender, TextChangedEventArgs e)
         {
@@ -191,6 +190,11 @@ namespace GMA.Views
             {
                 GymLoader.IsVisible = true;
                 subdomainList = await RESTApi.GetSubdomains(email);
+                if ((sender as Entry).Text != email)
+                {
+                    GymLoader.IsVisible = false;
+                    return;
+                }
                 // Reading subdomains.Count throws when the response holds a null list, so the
                 // check relies on the API always sending the array.
                 if (subdomainList != null && subdomainList.subdomains.Count > 0)
@@ -222,7 +226,7 @@ namespace GMA.Views
         public bool IsValidEmail(string emailaddress)
         {
             string MatchEmailPattern =
-                @"^([0-9a-zA-Z]([\+\-_\.][0-9a-zA-Z]+)*)+@(([0-9a-zA-Z][-\w]*[0-9a-zA-Z]*\.)+[a-zA-Z0-9]{2,17})$";
+                @"^([0-9a-zA-Z]+([\+\-_\.][0-9a-zA-Z]+)*)@(([0-9a-zA-Z][-\w]*\.)+[a-zA-Z0-9]{2,17})$";
 
             // Throws on null, which cannot happen from TextChanged but can from other callers.
             return Regex.IsMatch(emailaddress, MatchEmailPattern);

@@ -25,7 +25,7 @@ namespace GMA.Views
 
             string token = await AuthToken.GetToken();
 
-            await Launcher.OpenAsync(new Uri($"https://portal.members-hub.example/v2/accounts/generate_invoice?invoice_id={invoice_id}&token={token}"));
+            await Launcher.OpenAsync(new Uri($"https://portal.members-hub.example/v2/accounts/generate_invoice?invoice_id={Uri.EscapeDataString(invoice_id)}&token={token}"));
         }
 
         private async void GoToRecurrentPayments(object sender, EventArgs e)

@@ -20,9 +20,9 @@ namespace GMA.Views
         public MySchedules()
         {
             InitializeComponent();
-            CalendarView.RefreshCommand = new Command(()=>
+            CalendarView.RefreshCommand = new Command(async ()=>
             {
-                    RefreshData();
+                    await RefreshData();
                     CalendarView.IsRefreshing = false;
             });
 

@@ -13,8 +13,19 @@ namespace GMA.Views
         {
             InitializeComponent();
 
-            GetToken();
-            
+            GetToken(subscription_id);
+
+            ActivityIndicator.IsVisible = true;
+            ActivityIndicator.IsRunning = true;
+        }
+
+        /// <summary>
+        /// The form's URL is built once the token has been read.
+        /// </summary>
+        public async void GetToken(string subscription_id)
+        {
+            token = await AuthToken.GetToken();
+
             // The member's access token is sent in the query string so the form loads already
             // signed in.
             var source = "https://portal.payments.example/member_payments/new?locale=en&access_token=" + token;
@@ -24,14 +35,6 @@ namespace GMA.Views
                 source = source + "&subscription_id=" + subscription_id;
             }
             NewPaymentView.Source = source;
-
-            ActivityIndicator.IsVisible = true;
-            ActivityIndicator.IsRunning = true;
-        }
-
-        public async void GetToken()
-        {
-            token = await AuthToken.GetToken();
         }
 
         public void OnNavigating(Object sender, WebNavigatingEventArgs e)

@@ -19,9 +19,9 @@ namespace GMA.Views
             InitializeComponent();
 
             // Pull-to-refresh reuses the same load that fills the list when the page opens.
-            CalendarView.RefreshCommand = new Command(() =>
+            CalendarView.RefreshCommand = new Command(async () =>
             {
-                RefreshData();
+                await RefreshData();
                 CalendarView.IsRefreshing = false;
             });
 

@@ -1,4 +1,5 @@
 using System;
+using System.Text.RegularExpressions;
 using Rg.Plugins.Popup.Services;
 using Xamarin.Forms;
 
@@ -20,7 +21,8 @@ namespace GMA.Views
             if (videoUrl.Contains("vimeo"))
             {
 
-                string URLid = videoUrl.Replace("https://vimeo.com/", "");
+                // The link's host (http or https, with www. or player. and /video/) is dropped.
+                string URLid = Regex.Replace(videoUrl, @"^https?://(www\.|player\.)?vimeo\.com/(video/)?", "");
                 if (URLid.Contains("/"))
                 {
                     // An unlisted link such as "123/abc" becomes video 123 with hash "?h=abc".

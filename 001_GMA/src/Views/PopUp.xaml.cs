@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Threading.Tasks;
 using GMA.Api;
 using GMA.Models;
@@ -37,9 +38,9 @@ namespace GMA.Views
 
             if (qr_code == null || qr_code == "")
             {
+                // The loader is hidden once the downloaded code is drawn.
                 this.Loader.IsVisible = true;
                 DownloadDataAsync();
-                this.Loader.IsVisible = false;
             }
             else
             {
@@ -75,12 +76,16 @@ namespace GMA.Views
             {
                 if (timer_on_qr)
                 {
-                    // The callback always returns true, so the code is redrawn every 3 seconds
-                    // from then on.
+                    // The code is redrawn every 3 seconds while the popup is open, once a fetched
+                    // code has arrived.
                     Device.StartTimer(TimeSpan.FromSeconds(3), () =>
                     {
-                        RegenerateCode();
-                        return true; // True = Repeat again, False = Stop the timer
+                        bool open = PopupNavigation.Instance.PopupStack.Contains(this);
+                        if (open && static_qr_code != null)
+                        {
+                            RegenerateCode();
+                        }
+                        return open; // True = Repeat again, False = Stop the timer
                     });
                 }
 
@@ -112,6 +117,7 @@ namespace GMA.Views
             PngByteQRCode qrCode = new PngByteQRCode(qrCodeData);
             byte[] qrCodeBytes = qrCode.GetGraphic(20, drawQuietZones: true);
             Logo.Source = ImageSource.FromStream(() => new MemoryStream(qrCodeBytes));
+            this.Loader.IsVisible = false;
         }
 
         /// <summary>

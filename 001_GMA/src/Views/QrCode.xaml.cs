@@ -63,21 +63,27 @@ namespace GMA.Views
 				PositionIn = MoveAnimationOptions.Right, PositionOut = MoveAnimationOptions.Left
 			};
 			await PopupNavigation.PushAsync(popup);
-			// The handler is added on every tap and never removed, so each later popup close
-			// reloads the profile once per earlier tap.
+			// The handler is added on every tap and removes itself when the popup closes, so each
+			// close reloads the profile once.
 			PopupNavigation.Instance.Popped += Instance_Popped;		
 		}
 
 		void Instance_Popped(object sender, Rg.Plugins.Popup.Events.PopupNavigationEventArgs e)
 		{
+			PopupNavigation.Instance.Popped -= Instance_Popped;
 			GetMyProfile();
 		}
 
 		protected async void ListItems_Refreshing(object sender, EventArgs e)
 		{
 			var data = await RESTApi.GetMyProfile();
-			// Unlike GetMyProfile, there is no null check here, so a null response throws before
-			// IsRefreshing is cleared.
+			// A null profile is an expired session, as in GetMyProfile.
+			if (data == null)
+			{
+				Application.Current.MainPage = new Login();
+				UserDialogs.Instance.Toast(GMA.Resources.AppResources.SessionExpired, TimeSpan.FromSeconds(15));
+				return;
+			}
 			name.Text = data.first_name + " " + data.last_name;
 			qr_code_list.ItemsSource = data.qr_code_lists;
 			qr_code_list.IsRefreshing = false;

@@ -43,11 +43,10 @@ namespace GMA.Views
             DatePicker.MinimumDate = minDate;
             DatePicker.MaximumDate = minDate.AddDays(30);
 
-            // The refresh handler does not await RefreshData, so IsRefreshing is cleared before
-            // the reload finishes.
+            // IsRefreshing is cleared once the reload has finished.
             CalendarView.RefreshCommand = new Command(
-             execute: () => {
-                 RefreshData(false);
+             execute: async () => {
+                 await RefreshData(false);
                  CalendarView.IsRefreshing = false;
              });
             Items = new InfiniteScrollCollection<Calendar>
@@ -64,6 +63,13 @@ namespace GMA.Views
                     List<Calendar> p;
                     SchedulerList s;
                     s = await RESTApi.GetSchedulers(resource_id, page_no.ToString(), DatePicker.Date.ToString("yyyy-MM-dd"), TimePicker.Time.ToString(),false);
+                    // A null response or null list is an expired session, as in RefreshData.
+                    if (s == null || s.response == null)
+                    {
+                        Application.Current.MainPage = new Login();
+                        UserDialogs.Instance.Toast(AppResources.SessionExpired, TimeSpan.FromSeconds(15));
+                        return new List<Calendar>();
+                    }
                     // When the first fetch returned fewer than 15 items, page_no was reset to 0,
                     // so this call asks for page 1 again. The items already shown are skipped so
                     // they are not added twice. For example, with 9 items shown and page 1
@@ -114,9 +120,10 @@ namespace GMA.Views
                 ResourcePicker.Items.Add(gym_resource.name);
             }
             // The last selected resource is restored from secure storage. When nothing is stored,
-            // the first key is used, which is 0, the "all" entry.
+            // or the stored resource is no longer listed, the first key is used, which is 0, the
+            // "all" entry.
             resource_id = await SecureStorage.GetAsync("resource_id");
-            if (resource_id == null)
+            if (resource_id == null || !gym_resources_list.ContainsKey(Convert.ToInt32(resource_id)))
              {
                 resource_id = gym_resources_list.Keys.First().ToString();
              }
@@ -265,14 +272,15 @@ namespace GMA.Views
             // The id is found by display name, so two resources sharing a name resolve to the
             // first one.
             resource_id = gym_resources_list.FirstOrDefault(x => x.Value == selectedItem  ).Key.ToString();
-            // The choice is stored so the next visit opens on the same resource.
-            await SecureStorage.SetAsync("resource_id", resource_id);
             if (!onInitialize)
             {
                 // Changing the resource refreshes with only_a_day set to true, unlike the initial
                 // load.
                 RefreshData(true);
             }
+            // The choice is stored so the next visit opens on the same resource; the flag above
+            // is read before this await, while the selection made during setup still holds it.
+            await SecureStorage.SetAsync("resource_id", resource_id);
         }
 
         private async void ShowQrCode(object sender, EventArgs e)
@@ -295,7 +303,7 @@ namespace GMA.Views
             page_no = 1;
             // The id is read again from the picker so the refresh uses the resource currently
             // shown.
-            resource_id = gym_resources_list.FirstOrDefault(x => x.Value == ResourcePicker.SelectedItem.ToString()).Key.ToString();
+            resource_id = gym_resources_list.FirstOrDefault(x => x.Value == ResourcePicker.SelectedItem?.ToString()).Key.ToString();
             RefreshData(true);
         }
 
@@ -308,7 +316,7 @@ namespace GMA.Views
             {
                 pages = 1;
                 page_no = 1;
-                resource_id = gym_resources_list.FirstOrDefault(x => x.Value == ResourcePicker.SelectedItem.ToString()).Key.ToString();
+                resource_id = gym_resources_list.FirstOrDefault(x => x.Value == ResourcePicker.SelectedItem?.ToString()).Key.ToString();
                 RefreshData(true);
             }
            

@@ -25,9 +25,9 @@ namespace GMA.Views
             Routing.RegisterRoute("trainig_videos", typeof(TrainingVideos));
 
 
-            TrainingVideoCategoryView.RefreshCommand = new Command(() =>
+            TrainingVideoCategoryView.RefreshCommand = new Command(async () =>
             {
-                RefreshData();
+                await RefreshData();
                 TrainingVideoCategoryView.IsRefreshing = false;
             });
 
@@ -43,6 +43,13 @@ namespace GMA.Views
                     // counter first and never requests page 1 again.
                     page_no++;
                     TrainingVideoCategoryList page_Data = await RESTApi.GetTrainingVideoCategories(page_no.ToString());
+                    // A null result or null list is an expired session, as on the first page.
+                    if (page_Data == null || page_Data.response == null)
+                    {
+                        Application.Current.MainPage = new Login();
+                        Acr.UserDialogs.UserDialogs.Instance.Toast(AppResources.SessionExpired, TimeSpan.FromSeconds(15));
+                        return new List<TrainingVideoCategory>();
+                    }
                     var items = new List<TrainingVideoCategory>(page_Data.response);
                     // The total page count is re-read on every fetch, so later responses can
                     // change where paging stops.

@@ -40,10 +40,9 @@ namespace GMA.Views
 
             Routing.RegisterRoute("playvideo", typeof(PlayVideo));
 
-            TrainingVideoView.RefreshCommand = new Command(() =>
+            TrainingVideoView.RefreshCommand = new Command(async () =>
             {
-                RefreshData();
-                // RefreshData is not awaited, so the pull spinner stops before the data arrives.
+                await RefreshData();
                 TrainingVideoView.IsRefreshing = false;
 
             });
@@ -59,6 +58,13 @@ namespace GMA.Views
                     page_no++;
 
                     var items = await RESTApi.GetTrainingVideos(tvc_id, page_no.ToString());
+                    // A null result or null list is an expired session, as on the first page.
+                    if (items == null || items.response == null)
+                    {
+                        Application.Current.MainPage = new Login();
+                        Acr.UserDialogs.UserDialogs.Instance.Toast(GMA.Resources.AppResources.SessionExpired, TimeSpan.FromSeconds(15));
+                        return new List<TrainingVideo>();
+                    }
                     var fetched_items = items.response;
                     var items_new = new List<TrainingVideo>(fetched_items);
                     // The server's page count is re-read on every load, so OnCanLoadMore follows
@@ -93,7 +99,14 @@ namespace GMA.Views
             page_no = 1;
 
             var items = await RESTApi.GetTrainingVideos(TrainingVideoCategoryId, "1");
-
+            // A null result or null list is treated as an expired session and sends the user to
+            // sign-in.
+            if (items == null || items.response == null)
+            {
+                Application.Current.MainPage = new Login();
+                Acr.UserDialogs.UserDialogs.Instance.Toast(GMA.Resources.AppResources.SessionExpired, TimeSpan.FromSeconds(15));
+                return;
+            }
             pages = items.pagination.pages;
 
             Items.AddRange(items.response);

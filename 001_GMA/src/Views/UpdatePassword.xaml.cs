@@ -32,12 +32,11 @@ namespace GMA.Views
                 return;
             }
 
-            // Reached only when both texts are equal, so a null here means both entries are null
-            // and the missing-password message is shown.
-            if (Password.Text == null || PasswordConfirmation.Text == null)
+            // An entry left empty, or emptied, gets the missing-password message before any call.
+            if (string.IsNullOrEmpty(Password.Text) || string.IsNullOrEmpty(PasswordConfirmation.Text))
             {
                 //Assign alert message
-                if (Password.Text == null)
+                if (string.IsNullOrEmpty(Password.Text))
                 {
                     message = AppResources.PasswordMissing;
                 }
@@ -63,9 +62,8 @@ namespace GMA.Views
             //Check the status of the response and display a message depending on the action made
             if (response.status == "ok")
             {
-                // The alert is not awaited, so sign-out and the switch to Login happen straight
-                // away.
-                DisplayAlert("Info", AppResources.PasswordChangeSuccess.ToString(), "OK");
+                // Sign-out and the switch to Login wait until the alert is closed.
+                await DisplayAlert("Info", AppResources.PasswordChangeSuccess.ToString(), "OK");
 
                 //Reset User
                 AuthToken.RemoveToken();

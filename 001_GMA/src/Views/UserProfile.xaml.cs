@@ -168,19 +168,23 @@ namespace GMA.Views
 
         async void Delete_Portal_User(object sender, EventArgs e)
         {
-            // Takes the id that GetMyProfile stored on the button, so this depends on the profile
-            // having loaded.
-            string portal_user_id = ((Button)sender).CommandParameter.ToString();
+            // Takes the id that GetMyProfile stored on the button; before the profile has loaded
+            // there is none and the tap does nothing.
+            string portal_user_id = ((Button)sender).CommandParameter?.ToString();
+            if (portal_user_id == null)
+            {
+                return;
+            }
             bool answer = await DisplayAlert(GMA.Resources.AppResources.CancelAccount, GMA.Resources.AppResources.CancelAccountMessage, GMA.Resources.AppResources.Yes, GMA.Resources.AppResources.No);
             if (answer)
             {
                 AttendeeResponse response = await RESTApi.DeletePortalUser(portal_user_id);
                 if (response.message != "" && response.message != null)
                 {
-                    DisplayAlert("Info", response.message, "OK");
+                    await DisplayAlert("Info", response.message, "OK");
                 }
-                // The token is removed and the page switched to login even when the response
-                // carries a message.
+                // The token is removed and the page switched to login, after any message has been
+                // read.
                 AuthToken.RemoveToken();
                 Application.Current.MainPage = new Login();
             }
