@@ -666,8 +666,7 @@ namespace GMA.Api
             {
                 await Task.Yield();
                 Acr.UserDialogs.UserDialogs.Instance.Toast(Resources.AppResources.CheckInternetConnection, TimeSpan.FromSeconds(5));
-                var requestResponse = Current.Get<GymResources>(URL);
-                return requestResponse;
+                return Current.Get<GymResources>(URL);
             }
 
             try
@@ -699,8 +698,7 @@ namespace GMA.Api
             {
                 await Task.Yield();
                 Acr.UserDialogs.UserDialogs.Instance.Toast(Resources.AppResources.CheckInternetConnection, TimeSpan.FromSeconds(5));
-                var requestResponse = Current.Get<SubdomainList>(URL);
-                return requestResponse;
+                return Current.Get<SubdomainList>(URL);
             }
             try
             {
@@ -734,8 +732,7 @@ namespace GMA.Api
             {
                 await Task.Yield();
                 Acr.UserDialogs.UserDialogs.Instance.Toast(Resources.AppResources.CheckInternetConnection, TimeSpan.FromSeconds(5));
-                var requestResponse = Current.Get<MyProfile>(URL);
-                return requestResponse;
+                return Current.Get<MyProfile>(URL);
             }
             try
             {

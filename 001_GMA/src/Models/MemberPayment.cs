@@ -30,14 +30,12 @@ namespace GMA.Models
             {
                 if (this.status_code == "error")
                 {
-                    Color color = Color.Red;
-                    return color.ToHex();
+                    return Color.Red.ToHex();
                 }
                 else
                 {
                     // Any other code, including null, is shown as green.
-                    Color color = Color.Green;
-                    return color.ToHex();
+                    return Color.Green.ToHex();
                 }
             }
         }

@@ -86,14 +86,12 @@ namespace GMA.Models
 			{
 				if (this.recurring_status == "active")
 				{
-					Color color = Color.Green;
-					return color.ToHex();
+					return Color.Green.ToHex();
 				}
 				else
 				{
 					// Any other status, including null, is shown as red.
-					Color color = Color.Red;
-					return color.ToHex();
+					return Color.Red.ToHex();
 				}
 			}
 		}

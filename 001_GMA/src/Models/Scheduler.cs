@@ -118,7 +118,7 @@ namespace GMA.Models
 				}
 				else
 				{
-					return AppResources.HasSeatWarning.ToString();
+					return AppResources.HasSeatWarning;
 				}
 			}
 		}

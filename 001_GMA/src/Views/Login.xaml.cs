@@ -42,8 +42,8 @@ namespace GMA.Views
             // as true; Convert.ToBoolean throws on any stored text other than "True" or "False".
             if (email != null && password != null && saveCredentials != null && Convert.ToBoolean(saveCredentials))
             {
-                EmailEntry.Text = email.ToString();
-                PasswordEntry.Text = password.ToString();
+                EmailEntry.Text = email;
+                PasswordEntry.Text = password;
                 SaveCredentials.IsChecked = Convert.ToBoolean(saveCredentials);
             }
             else if (saveCredentials != null && !Convert.ToBoolean(saveCredentials))
@@ -84,7 +84,7 @@ namespace GMA.Views
             {
                 if (Connectivity.NetworkAccess != NetworkAccess.Internet)
                 {
-                    UserDialogs.Instance.Toast(AppResources.CheckInternetConnection, TimeSpan.FromSeconds(5)); ;
+                    UserDialogs.Instance.Toast(AppResources.CheckInternetConnection, TimeSpan.FromSeconds(5));
                 }
                 return;
             }
@@ -129,7 +129,7 @@ namespace GMA.Views
 
         public void ShowPass(System.Object sender, System.EventArgs args)
         {
-            PasswordEntry.IsPassword = PasswordEntry.IsPassword ? false : true;
+            PasswordEntry.IsPassword = !PasswordEntry.IsPassword;
             if (PasswordEntry.IsPassword)
                 ShowPasswordIcon.Source = "eye32off.png";
             else

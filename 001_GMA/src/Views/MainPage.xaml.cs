@@ -43,7 +43,7 @@ namespace GMA.Views
             int randomNumber = r.Next(1, 7);
             main_page_img.Source = string.Format("main_page_{0}.jpeg", randomNumber.ToString());
 
-            build_vers.Text = "Vers: "+VersionTracking.CurrentVersion.ToString()+" | Build: "+ VersionTracking.CurrentBuild.ToString();
+            build_vers.Text = "Vers: "+VersionTracking.CurrentVersion+" | Build: "+ VersionTracking.CurrentBuild;
         }
 
       
@@ -72,8 +72,7 @@ namespace GMA.Views
 
         private async Task NavigateToPageAsync(string page)
         {
-            var state = Shell.Current.CurrentState;
-            await Shell.Current.GoToAsync($"{page}");
+            await Shell.Current.GoToAsync(page);
             // The flyout closes only after navigation completes.
             Shell.Current.FlyoutIsPresented = false;
         }
@@ -134,7 +133,7 @@ namespace GMA.Views
                 // discarding this Shell, and any exception from the token lookup is swallowed.
                 if ((await AuthToken.GetToken()) == null)
                 {
-                    Xamarin.Forms.Application.Current.MainPage = new GMA.Views.Login();
+                    Application.Current.MainPage = new Login();
                 }
             } catch { }
         }

@@ -35,7 +35,6 @@ namespace GMA.Views
 
         private async System.Threading.Tasks.Task NavigateToPageAsync(string page)
         {
-            ShellNavigationState state = Shell.Current.CurrentState;
             await Shell.Current.GoToAsync(page);
             Shell.Current.FlyoutIsPresented = false;
 

@@ -84,7 +84,7 @@ namespace GMA.Views
                 // than the two handled below still shows the alert, but with empty text.
                 if(results.message != "" && results.message != null){
                     string messageText = "";
-                    switch(results.message.ToString())
+                    switch(results.message)
                     {
                         case "attendee_removed":
                             messageText = AppResources.AttendeeRemoved; 
@@ -133,7 +133,6 @@ namespace GMA.Views
 
         async Task NavigateToPageAsync(string page)
         {
-            var currentState = Shell.Current.CurrentState;
             await Shell.Current.GoToAsync(page);
             // The flyout is closed after navigation completes, so the new page is not left behind
             // an open menu.

@@ -132,7 +132,7 @@ namespace GMA.Views
                 // Setting SelectedItem raises SelectedIndexChanged. The flag stops that handler
                 // from starting a second refresh, because RefreshData runs just below.
                 onInitialize = true;
-                string selected_resource = gym_resources_list.FirstOrDefault(x => x.Key == Convert.ToInt32(resource_id)).Value.ToString();
+                string selected_resource = gym_resources_list.FirstOrDefault(x => x.Key == Convert.ToInt32(resource_id)).Value;
                 ResourcePicker.SelectedItem = selected_resource;
                 onInitialize = false;
             }
@@ -210,7 +210,7 @@ namespace GMA.Views
                 if (p.message != "" && p.message != null)
                 {
                     string res = "";
-                    switch (p.message.ToString())
+                    switch (p.message)
                     {
                         case "attendee_added":
                             res = AppResources.AttendeeAdded;
@@ -246,7 +246,7 @@ namespace GMA.Views
                 if (p.message != "" && p.message != null)
                 {
                     string res = "";
-                    switch (p.message.ToString())
+                    switch (p.message)
                     {
                         case "attendee_removed":
                             res = AppResources.AttendeeRemoved;

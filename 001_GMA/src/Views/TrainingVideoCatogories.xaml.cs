@@ -116,10 +116,9 @@ namespace GMA.Views
 
         private async Task NavigateToPageAsync(string tvc_id)
         {
-            var newRoute = Shell.Current.CurrentState;
             // The route name must match the one registered in the constructor for navigation to
             // resolve.
-            await Shell.Current.GoToAsync($"trainig_videos" + "?tvc_id=" + tvc_id);
+            await Shell.Current.GoToAsync("trainig_videos?tvc_id=" + tvc_id);
             Shell.Current.FlyoutIsPresented = false;
         }
 

@@ -65,8 +65,7 @@ namespace GMA.Views
                         Acr.UserDialogs.UserDialogs.Instance.Toast(GMA.Resources.AppResources.SessionExpired, TimeSpan.FromSeconds(15));
                         return new List<TrainingVideo>();
                     }
-                    var fetched_items = items.response;
-                    var items_new = new List<TrainingVideo>(fetched_items);
+                    var items_new = new List<TrainingVideo>(items.response);
                     // The server's page count is re-read on every load, so OnCanLoadMore follows
                     // its latest value.
                     pages = items.pagination.pages;
@@ -138,7 +137,6 @@ namespace GMA.Views
         async Task NavigateToPageAsync(string url, string title)
         {
 
-            var state = Shell.Current.CurrentState;
             await Navigation.PushAsync(new PlayVideo(url, title));
         }
 

@@ -63,7 +63,7 @@ namespace GMA.Views
             if (response.status == "ok")
             {
                 // Sign-out and the switch to Login wait until the alert is closed.
-                await DisplayAlert("Info", AppResources.PasswordChangeSuccess.ToString(), "OK");
+                await DisplayAlert("Info", AppResources.PasswordChangeSuccess, "OK");
 
                 //Reset User
                 AuthToken.RemoveToken();

@@ -60,7 +60,7 @@ namespace GMA.Views
             AllowSmsNotifications.IsToggled = MyProfileResult.sms_notifications.Value;
             SmsNotificationsGrid.IsVisible = MyProfileResult.has_sms_notifications;
             // Any gender value other than "Male", null included, shows as female.
-            Sex.Text = (MyProfileResult.gender == "Male") ? GMA.Resources.AppResources.Male : Sex.Text = GMA.Resources.AppResources.Female;
+            Sex.Text = (MyProfileResult.gender == "Male") ? GMA.Resources.AppResources.Male : GMA.Resources.AppResources.Female;
             DownloadContract.IsVisible = MyProfileResult.show_member_contract.Value;
             delete_portal_button.CommandParameter = MyProfileResult.portal_user_id;
             Busy = false;
