@@ -35,15 +35,15 @@ namespace GMA.Controls
             {
                 RowDefinitions =
                 {
-                    new RowDefinition{Height =(GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("20")},
-                    new RowDefinition{Height =(GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("1")},
-                    new RowDefinition{Height =(GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("20")},
+                    new RowDefinition{Height = new GridLength(20)},
+                    new RowDefinition{Height = new GridLength(1)},
+                    new RowDefinition{Height = new GridLength(20)},
                 },
                 ColumnDefinitions =
                 {
-                    new ColumnDefinition{Width =(GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("10*")},
-                    new ColumnDefinition{Width =(GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("50*")},
-                    new ColumnDefinition{Width =(GridLength)new GridLengthTypeConverter().ConvertFromInvariantString("40*")},
+                    new ColumnDefinition{Width = new GridLength(10, GridUnitType.Star)},
+                    new ColumnDefinition{Width = new GridLength(50, GridUnitType.Star)},
+                    new ColumnDefinition{Width = new GridLength(40, GridUnitType.Star)},
                 },
             };
             // The text is a glyph from the font in the MaterialFontFamily resource, and it
@@ -53,10 +53,10 @@ namespace GMA.Controls
             {
                 FontFamily = (OnPlatform<string>)Application.Current.Resources["MaterialFontFamily"],
                 Text = "\uf5a1",
-                FontSize = (double)new FontSizeConverter().ConvertFromInvariantString("20"),
+                FontSize = 20,
                 TextColor = (Color)Application.Current.Resources["PrimaryTextColor"],
-                VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Start"),
-                HorizontalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Start")
+                VerticalTextAlignment = TextAlignment.Start,
+                HorizontalTextAlignment = TextAlignment.Start
             };
             // A column span of 1 is the default and has no effect here. With no column set,
             // the icon sits in column 0, the 10* column, which is 10% of the card width.
@@ -80,8 +80,8 @@ namespace GMA.Controls
             {
                 TextColor = (Color)Application.Current.Resources["PrimaryTextColor"],
                 FontSize = 14,
-                HorizontalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center"),
-                VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center")
+                HorizontalTextAlignment = TextAlignment.Center,
+                VerticalTextAlignment = TextAlignment.Center
             };
             // The format string is looked up once through TranslateExtension when the cell is
             // built, so a change of language reaches only cells built afterwards. The
@@ -97,8 +97,8 @@ namespace GMA.Controls
             {
                 TextColor = (Color)Application.Current.Resources["PrimaryTextColor"],
                 FontSize = 14,
-                HorizontalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("End"),
-                VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center")
+                HorizontalTextAlignment = TextAlignment.End,
+                VerticalTextAlignment = TextAlignment.Center
             };
             // Uses the same lookup as the date. The label sits in column 2 (40%) and is
             // aligned to the End edge, so it lines up with the right side of the card.
@@ -113,8 +113,8 @@ namespace GMA.Controls
             {
                 TextColor = (Color)Application.Current.Resources["PrimaryTextColor"],
                 FontSize = 14,
-                VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center"),
-                HorizontalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center")
+                VerticalTextAlignment = TextAlignment.Center,
+                HorizontalTextAlignment = TextAlignment.Center
             };
             // Weight and every value label after it have no format string, so each shows the
             // raw value of its property with no caption or unit.
@@ -128,8 +128,8 @@ namespace GMA.Controls
             {
                 TextColor = (Color)Application.Current.Resources["PrimaryTextColor"],
                 FontSize = 14,
-                VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center"),
-                HorizontalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center")
+                VerticalTextAlignment = TextAlignment.Center,
+                HorizontalTextAlignment = TextAlignment.Center
             };
             Height.SetBinding(Label.TextProperty, "height");
             grid.Children.Add(Height, 0, 3);
@@ -140,8 +140,8 @@ namespace GMA.Controls
             {
                 TextColor = (Color)Application.Current.Resources["PrimaryTextColor"],
                 FontSize = 14,
-                VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center"),
-                HorizontalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center")
+                VerticalTextAlignment = TextAlignment.Center,
+                HorizontalTextAlignment = TextAlignment.Center
             };
             BPS.SetBinding(Label.TextProperty, "blood_pressure_systolic");
             grid.Children.Add(BPS, 0, 4);
@@ -150,8 +150,8 @@ namespace GMA.Controls
             {
                 TextColor = (Color)Application.Current.Resources["PrimaryTextColor"],
                 FontSize = 14,
-                VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center"),
-                HorizontalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center")
+                VerticalTextAlignment = TextAlignment.Center,
+                HorizontalTextAlignment = TextAlignment.Center
             };
             BPD.SetBinding(Label.TextProperty, "blood_pressure_diastolic");
             grid.Children.Add(BPD, 0, 5);
@@ -160,8 +160,8 @@ namespace GMA.Controls
             {
                 TextColor = (Color)Application.Current.Resources["PrimaryTextColor"],
                 FontSize = 14,
-                VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center"),
-                HorizontalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center")
+                VerticalTextAlignment = TextAlignment.Center,
+                HorizontalTextAlignment = TextAlignment.Center
             };
             HR.SetBinding(Label.TextProperty, "heart_rate");
             grid.Children.Add(HR, 0, 6);
@@ -170,8 +170,8 @@ namespace GMA.Controls
             {
                 TextColor = (Color)Application.Current.Resources["PrimaryTextColor"],
                 FontSize = 14,
-                VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center"),
-                HorizontalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center")
+                VerticalTextAlignment = TextAlignment.Center,
+                HorizontalTextAlignment = TextAlignment.Center
             };
             Shoulders.SetBinding(Label.TextProperty, "shoulders");
             grid.Children.Add(Shoulders, 0, 7);
@@ -180,8 +180,8 @@ namespace GMA.Controls
             {
                 TextColor = (Color)Application.Current.Resources["PrimaryTextColor"],
                 FontSize = 14,
-                VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center"),
-                HorizontalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center")
+                VerticalTextAlignment = TextAlignment.Center,
+                HorizontalTextAlignment = TextAlignment.Center
             };
             Bust.SetBinding(Label.TextProperty, "bust");
             grid.Children.Add(Bust, 0, 8);
@@ -190,8 +190,8 @@ namespace GMA.Controls
             {
                 TextColor = (Color)Application.Current.Resources["PrimaryTextColor"],
                 FontSize = 14,
-                VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center"),
-                HorizontalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center")
+                VerticalTextAlignment = TextAlignment.Center,
+                HorizontalTextAlignment = TextAlignment.Center
             };
             Arm.SetBinding(Label.TextProperty, "arm");
             grid.Children.Add(Arm, 0, 9);
@@ -200,8 +200,8 @@ namespace GMA.Controls
             {
                 TextColor = (Color)Application.Current.Resources["PrimaryTextColor"],
                 FontSize = 14,
-                VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center"),
-                HorizontalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center")
+                VerticalTextAlignment = TextAlignment.Center,
+                HorizontalTextAlignment = TextAlignment.Center
             };
             BF.SetBinding(Label.TextProperty, "body_fat");
             grid.Children.Add(BF, 0, 10);
@@ -210,8 +210,8 @@ namespace GMA.Controls
             {
                 TextColor = (Color)Application.Current.Resources["PrimaryTextColor"],
                 FontSize = 14,
-                VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center"),
-                HorizontalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center")
+                VerticalTextAlignment = TextAlignment.Center,
+                HorizontalTextAlignment = TextAlignment.Center
             };
             BMI.SetBinding(Label.TextProperty, "body_mass_index");
             grid.Children.Add(BMI, 0, 11);
@@ -220,8 +220,8 @@ namespace GMA.Controls
             {
                 TextColor = (Color)Application.Current.Resources["PrimaryTextColor"],
                 FontSize = 14,
-                VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center"),
-                HorizontalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center")
+                VerticalTextAlignment = TextAlignment.Center,
+                HorizontalTextAlignment = TextAlignment.Center
             };
             Waist.SetBinding(Label.TextProperty, "waist");
             grid.Children.Add(Waist, 0, 12);
@@ -230,8 +230,8 @@ namespace GMA.Controls
             {
                 TextColor = (Color)Application.Current.Resources["PrimaryTextColor"],
                 FontSize = 14,
-                VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center"),
-                HorizontalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center")
+                VerticalTextAlignment = TextAlignment.Center,
+                HorizontalTextAlignment = TextAlignment.Center
             };
             Thigh.SetBinding(Label.TextProperty, "thigh");
             grid.Children.Add(Thigh, 0, 13);
@@ -240,8 +240,8 @@ namespace GMA.Controls
             {
                 TextColor = (Color)Application.Current.Resources["PrimaryTextColor"],
                 FontSize = 14,
-                VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center"),
-                HorizontalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center")
+                VerticalTextAlignment = TextAlignment.Center,
+                HorizontalTextAlignment = TextAlignment.Center
             };
             Buttock.SetBinding(Label.TextProperty, "buttock");
             grid.Children.Add(Buttock, 0, 14);
@@ -250,8 +250,8 @@ namespace GMA.Controls
             {
                 TextColor = (Color)Application.Current.Resources["PrimaryTextColor"],
                 FontSize = 14,
-                VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center"),
-                HorizontalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center")
+                VerticalTextAlignment = TextAlignment.Center,
+                HorizontalTextAlignment = TextAlignment.Center
             };
             // The binding path is metabolic_active_rate. It must match the property name on
             // the item exactly.
@@ -262,8 +262,8 @@ namespace GMA.Controls
             {
                 TextColor = (Color)Application.Current.Resources["PrimaryTextColor"],
                 FontSize = 14,
-                VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center"),
-                HorizontalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center")
+                VerticalTextAlignment = TextAlignment.Center,
+                HorizontalTextAlignment = TextAlignment.Center
             };
             // The binding path is spelled metabolic_baze_rate, and it must match the property
             // name on the item exactly as written.
@@ -274,8 +274,8 @@ namespace GMA.Controls
             {
                 TextColor = (Color)Application.Current.Resources["PrimaryTextColor"],
                 FontSize = 14,
-                VerticalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center"),
-                HorizontalTextAlignment = (TextAlignment)new TextAlignmentConverter().ConvertFromInvariantString("Center")
+                VerticalTextAlignment = TextAlignment.Center,
+                HorizontalTextAlignment = TextAlignment.Center
             };
             MA.SetBinding(Label.TextProperty, "metabolic_age");
             grid.Children.Add(MA, 0, 17);
@@ -291,7 +291,7 @@ namespace GMA.Controls
             {
                 HasShadow = true,
                 Margin = 5d,
-                BorderColor = Color.FromRgba(0.7176470756530762d, 0.7137255072593689d, 0.7137255072593689d, 1d),
+                BorderColor = Color.FromHex("#B7B6B6"),
                 Content = stack,
             };
             var cellGrid = new Grid

@@ -192,9 +192,8 @@ namespace GMA.Views {
         {
             var primary = (Color)FindResource("Primary");
             var accent = (Color)FindResource("Accent");
-            // Orange warning colour, in components from 0 to 1, shared by the waiting-list and
-            // seat-warning rows.
-            var warning = new Color(1d, 0.6196078658103943, 0d, 1d);
+            // Orange warning colour, shared by the waiting-list and seat-warning rows.
+            var warning = Color.FromHex("#FF9E00");
             var statusColorConverter = (IValueConverter)FindResource("schedulerBorderColorConverter");
             double small = Device.GetNamedSize(NamedSize.Small, typeof(Label));
 
