@@ -89,7 +89,7 @@ namespace GMA
         {
 
             string theme_mode = await SecureStorage.GetAsync("theme_mode");
-            var cancelText = AppResources.DarkMode;
+            var darkModeText = AppResources.DarkMode;
             var mergedDictionaries = Application.Current.Resources.MergedDictionaries;
             if (mergedDictionaries != null)
             {
@@ -97,7 +97,7 @@ namespace GMA
                 mergedDictionaries.Clear();
                 // The stored value is compared with the dark-mode label in the current culture, so
                 // a label saved in another language selects the light theme.
-                if (theme_mode == cancelText)
+                if (theme_mode == darkModeText)
                 {
                     mergedDictionaries.Add(new DarkTheme());
                 }
@@ -113,11 +113,11 @@ namespace GMA
         public async Task SetLang()
         {
 
-            string l = await SecureStorage.GetAsync("lang");
+            string saved_lang = await SecureStorage.GetAsync("lang");
             // With nothing stored, the "ro" default stays.
-            if (l != null)
+            if (saved_lang != null)
             {
-                lang = l;
+                lang = saved_lang;
             }
 
             CrossMultilingual.Current.CurrentCultureInfo = new System.Globalization.CultureInfo(lang);
@@ -127,12 +127,12 @@ namespace GMA
 
         public async Task GetPushNotificationSettings()
         {
-            string pus = await SecureStorage.GetAsync("allowPushNotifications");
-            if (pus != null)
+            string saved_push = await SecureStorage.GetAsync("allowPushNotifications");
+            if (saved_push != null)
             {
                 // Convert.ToBoolean accepts "True" or "False" in any case and throws
                 // FormatException on other text.
-                allowPushNotifications = Convert.ToBoolean(pus);
+                allowPushNotifications = Convert.ToBoolean(saved_push);
             }
         }
 

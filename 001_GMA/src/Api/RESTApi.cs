@@ -23,7 +23,7 @@ namespace GMA.Api
         /// DeleteToken compares whole response bodies against this exact text, so any difference in
         /// spacing, field order or casing from the server means no match.
         /// </summary>
-        private const string NOT_AUTORIZESD_ERROR = "{\"error\":\"Not authorized\",\"status\":401}";
+        private const string NOT_AUTHORIZED_ERROR = "{\"error\":\"Not authorized\",\"status\":401}";
 
         /// <summary>
         /// The cache store is shared, so every cached call sets the same application id before it
@@ -1119,7 +1119,7 @@ namespace GMA.Api
         {
             try
             {
-                if (response == NOT_AUTORIZESD_ERROR)
+                if (response == NOT_AUTHORIZED_ERROR)
                 {
                     AuthToken.RemoveToken();
                 }

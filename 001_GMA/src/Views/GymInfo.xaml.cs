@@ -92,21 +92,21 @@ namespace GMA.Views
             int i = 0;
             string[] weekDays = { AppResources.Monday, AppResources.Tuesday, AppResources.Wednesday, AppResources.Thursday, AppResources.Friday, AppResources.Saturday, AppResources.Sunday };
      
-            foreach (var gmg in gymOpeninHours)
+            foreach (var day in gymOpeninHours)
             {
                 // Days are assigned by list position, so the first JSON entry is always Monday;
                 // more than seven entries would index past the end of weekDays.
-                gmg.dayName = weekDays[i];
-                if (gmg.isActive)
+                day.dayName = weekDays[i];
+                if (day.isActive)
                 {
                     // For example, timeFrom "06:00" and timeTill "22:00" give "06:00-22:00".
-                    gmg.hours = gmg.timeFrom + "-" + gmg.timeTill;
-                    gmg.color = "Green";
+                    day.hours = day.timeFrom + "-" + day.timeTill;
+                    day.color = "Green";
                 }
                 else 
                 {
-                    gmg.hours = AppResources.Closed;
-                    gmg.color = "Red";
+                    day.hours = AppResources.Closed;
+                    day.color = "Red";
                 }
                 i++;
             }

@@ -159,8 +159,8 @@ namespace GMA.Views
 
         private async void AddPlayer(String userID)
         {
-            string token = DeviceInfo.Platform.ToString();
-            await RESTApi.AddPlayer(userID, token);
+            string mobile_type = DeviceInfo.Platform.ToString();
+            await RESTApi.AddPlayer(userID, mobile_type);
         }
 
         private void setLanguage(string lang)

@@ -26,13 +26,13 @@ namespace GMA.Views
             // ToString throws.
             PopUp popUp = new PopUp(((Button)sender).CommandParameter.ToString(), false,false,0);
            
-            Rg.Plugins.Popup.Animations.ScaleAnimation FAnimation = new Rg.Plugins.Popup.Animations.ScaleAnimation
+            Rg.Plugins.Popup.Animations.ScaleAnimation animation = new Rg.Plugins.Popup.Animations.ScaleAnimation
             {
                 PositionIn = Rg.Plugins.Popup.Enums.MoveAnimationOptions.Top,
                 PositionOut = Rg.Plugins.Popup.Enums.MoveAnimationOptions.Center
             };
           
-            popUp.Animation = FAnimation;
+            popUp.Animation = animation;
             await Rg.Plugins.Popup.Services.PopupNavigation.PushAsync(popUp, true);
         }
        

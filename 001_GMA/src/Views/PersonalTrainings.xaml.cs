@@ -34,12 +34,12 @@ namespace GMA.Views
         /// </summary>
         public async Task RefreshData(){
             NoResult.IsVisible = false;
-            PtScheduleList userData = await RESTApi.GetMyPTSchedules();
+            PtScheduleList pt_schedule_list = await RESTApi.GetMyPTSchedules();
 
-            CalendarView.ItemsSource = userData.pt_schedules;
+            CalendarView.ItemsSource = pt_schedule_list.pt_schedules;
 
             LoadingText.IsVisible = false;
-            if(userData.pt_schedules.Count > 0){
+            if(pt_schedule_list.pt_schedules.Count > 0){
                 NoResult.IsVisible = false;
             }
             else
@@ -53,12 +53,12 @@ namespace GMA.Views
         {
             // The button's CommandParameter carries the session link, which opens in the system's
             // preferred browser.
-            var _param = ((Button)sender).CommandParameter.ToString();
+            var url = ((Button)sender).CommandParameter.ToString();
 
             try
             {
                 // Any exception from opening the link is caught here, so the page stays as it was.
-                await Browser.OpenAsync(_param, BrowserLaunchMode.SystemPreferred);
+                await Browser.OpenAsync(url, BrowserLaunchMode.SystemPreferred);
             }
             catch (Exception)
             {

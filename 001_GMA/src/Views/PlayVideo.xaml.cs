@@ -17,7 +17,7 @@ namespace GMA.Views
             InitializeComponent();
             Title = videoTitle;
 
-            var st = "";
+            var player_url = "";
             if (videoUrl.Contains("vimeo"))
             {
 
@@ -27,15 +27,15 @@ namespace GMA.Views
                 {
                     // An unlisted link such as "123/abc" becomes video 123 with hash "?h=abc".
                     // Only the first two segments are used.
-                    string[] broken = URLid.Split('/');
-                    st = "https://player.vimeo.com/video/" + broken[0] + "?h=" + broken[1] + "&autoplay=1";
+                    string[] parts = URLid.Split('/');
+                    player_url = "https://player.vimeo.com/video/" + parts[0] + "?h=" + parts[1] + "&autoplay=1";
                 }
                 else
                 {
-                    st = "https://player.vimeo.com/video/" + URLid + "?autoplay=1";
+                    player_url = "https://player.vimeo.com/video/" + URLid + "?autoplay=1";
                 }
 
-                mediaElement.Source = st;
+                mediaElement.Source = player_url;
             }
             else
             {

@@ -60,11 +60,11 @@ namespace GMA.Views
                     FooterLoader.IsRunning = true;
                     FooterLoader.IsVisible = true;
                     page_no++;
-                    List<Calendar> p;
-                    SchedulerList s;
-                    s = await RESTApi.GetSchedulers(resource_id, page_no.ToString(), DatePicker.Date.ToString("yyyy-MM-dd"), TimePicker.Time.ToString(),false);
+                    List<Calendar> calendars;
+                    SchedulerList scheduler_list;
+                    scheduler_list = await RESTApi.GetSchedulers(resource_id, page_no.ToString(), DatePicker.Date.ToString("yyyy-MM-dd"), TimePicker.Time.ToString(),false);
                     // A null response or null list is an expired session, as in RefreshData.
-                    if (s == null || s.response == null)
+                    if (scheduler_list == null || scheduler_list.response == null)
                     {
                         Application.Current.MainPage = new Login();
                         UserDialogs.Instance.Toast(AppResources.SessionExpired, TimeSpan.FromSeconds(15));
@@ -76,7 +76,7 @@ namespace GMA.Views
                     // returning 9, all are skipped and nothing new is added.
                     if (first_page_items_count != 0)
                     {
-                        p = new List<Calendar>(s.response.Skip(first_page_items_count));
+                        calendars = new List<Calendar>(scheduler_list.response.Skip(first_page_items_count));
                        // Cleared so that only the refetch of page 1 skips items and later pages
                        // are appended whole.
                        first_page_items_count = 0;
@@ -84,16 +84,16 @@ namespace GMA.Views
                     }
                     else
                     {
-                        p = new List<Calendar>(s.response);
+                        calendars = new List<Calendar>(scheduler_list.response);
                     }
                     // Updated on every load so OnCanLoadMore follows the server's latest page
                     // count.
-                    pages = s.pagination.pages;
+                    pages = scheduler_list.pagination.pages;
 
                     FooterLoader.IsEnabled = false;
                     FooterLoader.IsRunning = false;
                     FooterLoader.IsVisible = false;
-                    return p;
+                    return calendars;
                 },
                 OnCanLoadMore = () => page_no <= pages
             };
@@ -108,13 +108,13 @@ namespace GMA.Views
 
         public async Task GetGymResourcesAsync()
         {
-            GymResources p = await RESTApi.GetGymResources();
+            GymResources gym_resources = await RESTApi.GetGymResources();
             ResourcePicker.Items.Clear();
             // Key 0 is the "all resources" entry and is always added first. This keeps the
             // dictionary non-empty and gives a default when nothing has been stored.
             gym_resources_list[0] = AppResources.AllResources;
             ResourcePicker.Items.Add(AppResources.AllResources);
-            foreach (var gym_resource in p.response)
+            foreach (var gym_resource in gym_resources.response)
             {
                 gym_resources_list[gym_resource.id] = gym_resource.name;
                 ResourcePicker.Items.Add(gym_resource.name);
@@ -150,27 +150,27 @@ namespace GMA.Views
                 NoResult.IsVisible = false;
                 pages = 1;
                 page_no = 1;
-                SchedulerList p = await RESTApi.GetSchedulers(resource_id, "1", DatePicker.Date.ToString("yyyy-MM-dd"), TimePicker.Time.ToString(), only_a_day);
-                if (p != null && p.response != null)
+                SchedulerList scheduler_list = await RESTApi.GetSchedulers(resource_id, "1", DatePicker.Date.ToString("yyyy-MM-dd"), TimePicker.Time.ToString(), only_a_day);
+                if (scheduler_list != null && scheduler_list.response != null)
                 {
                     // A first page with fewer than 15 items sets up the refetch-and-skip path in
                     // OnLoadMore. A full page lets paging continue from page 2.
-                    if (p.response.Count < 15)
+                    if (scheduler_list.response.Count < 15)
                     {
-                        first_page_items_count = p.response.Count;
+                        first_page_items_count = scheduler_list.response.Count;
                         page_no = 0;
                      }
                     else
                     {
                         first_page_items_count = 0;
                     }
-                    pages = p.pagination.pages;
-                    Items.AddRange(p.response);
+                    pages = scheduler_list.pagination.pages;
+                    Items.AddRange(scheduler_list.response);
                     // Reassigning ItemsSource is needed because the list view gets its source only
                     // after the first load.
                     CalendarView.ItemsSource = Items;
                     LoadingText.IsVisible = false;
-                    if (p.pagination.count > 0)
+                    if (scheduler_list.pagination.count > 0)
                     {
                         NoResult.IsVisible = false;
                     }
@@ -203,14 +203,14 @@ namespace GMA.Views
         public async Task AddAttendeeToCalendar(string calendar_id)
         {
             
-                AttendeeResponse p = await RESTApi.AddAttendee(calendar_id);
+                AttendeeResponse response = await RESTApi.AddAttendee(calendar_id);
             
                 // Codes that are not listed leave res empty, so the alert still appears with no
                 // text.
-                if (p.message != "" && p.message != null)
+                if (response.message != "" && response.message != null)
                 {
                     string res = "";
-                    switch (p.message)
+                    switch (response.message)
                     {
                         case "attendee_added":
                             res = AppResources.AttendeeAdded;
@@ -241,12 +241,12 @@ namespace GMA.Views
             // Nothing is sent unless the member confirms the removal.
             if (await DisplayAlert(AppResources.RemoveReservation, AppResources.RemoveScheduleMessage, AppResources.Yes, AppResources.No))
             {
-                AttendeeResponse p = await RESTApi.RemoveAttendee(calendar_id);
+                AttendeeResponse response = await RESTApi.RemoveAttendee(calendar_id);
 
-                if (p.message != "" && p.message != null)
+                if (response.message != "" && response.message != null)
                 {
                     string res = "";
-                    switch (p.message)
+                    switch (response.message)
                     {
                         case "attendee_removed":
                             res = AppResources.AttendeeRemoved;
@@ -265,8 +265,8 @@ namespace GMA.Views
 
         private async void ResourcePicker_SelectedIndexChanged(object sender, EventArgs e)
         {
-            Picker p = sender as Picker;
-            var selectedItem = p.SelectedItem;
+            Picker picker = sender as Picker;
+            var selectedItem = picker.SelectedItem;
             pages = 1;
             page_no = 1;
             // The id is found by display name, so two resources sharing a name resolve to the

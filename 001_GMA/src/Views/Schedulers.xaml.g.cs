@@ -156,7 +156,6 @@ namespace GMA.Views {
             calendarView.SeparatorVisibility = SeparatorVisibility.None;
             calendarView.Behaviors.Add(infiniteScrollBehavior);
             ScheduleItemTemplate schedulersTemplateLoader = new ScheduleItemTemplate();
-            schedulersTemplateLoader.parentValues = new object[] { schedulersTemplate, calendarView, stackLayout, this };
             schedulersTemplateLoader.root = this;
             ((IDataTemplate)schedulersTemplate).LoadTemplate = schedulersTemplateLoader.LoadDataTemplate;
             calendarView.ItemTemplate = schedulersTemplate;
@@ -176,7 +175,6 @@ namespace GMA.Views {
         /// Loads the rows of CalendarView: each one is a card from CreateSchedulerCell.
         /// </summary>
         private sealed class ScheduleItemTemplate {
-            internal object[] parentValues;
             internal Schedulers root;
 
             internal object LoadDataTemplate() {
