@@ -6,6 +6,7 @@ using Newtonsoft.Json;
 using System.Resources;
 using Plugin.Multilingual;
 using System.Linq;
+using System.Net;
 using GMA.Models;
 using GMA.Api;
 using GMA.Resources;
@@ -88,7 +89,7 @@ namespace GMA.Views
                 }
                 return;
             }
-            else if (Convert.ToInt32(result.StatusCode) == 200)
+            else if (result.StatusCode == HttpStatusCode.OK)
             {
                 String jsonResult = await result.Content.ReadAsStringAsync();
                 token = JsonConvert.DeserializeObject<Models.LoginToken>(jsonResult);

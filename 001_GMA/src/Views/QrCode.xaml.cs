@@ -93,14 +93,14 @@ namespace GMA.Views
 		{
 			var brightnessService = DependencyService.Get<IBrightnessService>();
 			initialBrightness = brightnessService.GetBrightness();
-			if (Device.RuntimePlatform == "iOS")
+			if (Device.RuntimePlatform == Device.iOS)
 			{
 				if (initialBrightness < 0.5)
 				{
 					brightnessService.SetBrightness(0.5f);
 				}
 			}
-			else if (Device.RuntimePlatform == "Android")
+			else if (Device.RuntimePlatform == Device.Android)
 			{
 				// On Android the reading is compared with 98 rather than 0.5, so the brightness is
 				// set to 0.5 whenever the reading is below 98.
