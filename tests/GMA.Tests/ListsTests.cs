@@ -5,7 +5,7 @@ using Xunit;
 
 namespace GMA.Tests
 {
-    /// <summary>The member's lists (J21–J26): memberships, check-ins, payments, measurements, the user manual, offline.</summary>
+    /// <summary>The member's lists: memberships, check-ins, payments, measurements, the user manual, offline.</summary>
     public class ListsTests
     {
         /// <summary>The rows of the list on the shown page, each row's views.</summary>

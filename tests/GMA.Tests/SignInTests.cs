@@ -4,7 +4,7 @@ using Xunit;
 
 namespace GMA.Tests
 {
-    /// <summary>J1–J6 and J15: start, sign in, language, forgot password, find a gym, logout, push.</summary>
+    /// <summary>Start, sign in, language, forgot password, find a gym, logout, push.</summary>
     public class SignInTests
     {
         static void SignIn(TestPhone phone, string email, string password) =>
