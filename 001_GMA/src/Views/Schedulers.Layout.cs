@@ -26,25 +26,17 @@ namespace GMA.Views {
             Label label = new Label();
             ImageButton previousDayBtn = new ImageButton();
             ImageButton nextDayBtn = new ImageButton();
-            Xamarin.Forms.DatePicker _DatePicker = new Xamarin.Forms.DatePicker();
-            Xamarin.Forms.TimePicker _TimePicker = new Xamarin.Forms.TimePicker();
-            Picker _ResourcePicker = new Picker();
+            DatePicker = new Xamarin.Forms.DatePicker();
+            TimePicker = new Xamarin.Forms.TimePicker();
+            ResourcePicker = new Picker();
             TapGestureRecognizer tapGestureRecognizer = new TapGestureRecognizer();
             Image resourceArrow = new Image();
-            Label loadingText = new Label();
-            Label noResult = new Label();
+            LoadingText = new Label();
+            NoResult = new Label();
             InfiniteScrollBehavior infiniteScrollBehavior = new InfiniteScrollBehavior();
             DataTemplate schedulersTemplate = new DataTemplate();
-            ActivityIndicator footerLoader = new ActivityIndicator();
-            ListView calendarView = new ListView(ListViewCachingStrategy.RecycleElement);
-
-            DatePicker = _DatePicker;
-            TimePicker = _TimePicker;
-            ResourcePicker = _ResourcePicker;
-            LoadingText = loadingText;
-            NoResult = noResult;
-            CalendarView = calendarView;
-            FooterLoader = footerLoader;
+            FooterLoader = new ActivityIndicator();
+            CalendarView = new ListView(ListViewCachingStrategy.RecycleElement);
 
             this.Resources = schedulers_Resources;
             schedulers_Resources.Add("schedulerBorderColorConverter", schedulerBorderColorConverter);
@@ -92,33 +84,33 @@ namespace GMA.Views {
             Grid.SetColumn(nextDayBtn, 3);
             header.Children.Add(nextDayBtn);
 
-            Grid.SetColumn(_DatePicker, 1);
-            Grid.SetRow(_DatePicker, 1);
-            _DatePicker.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Xamarin.Forms.DatePicker));
-            _DatePicker.BackgroundColor = (Color)Application.Current.Resources["FrameBackgroundColor"];
-            _DatePicker.TextColor = (Color)Application.Current.Resources["PrimaryTextColor"];
-            _DatePicker.DateSelected += this.DatePicker_DateSelected;
-            header.Children.Add(_DatePicker);
+            Grid.SetColumn(DatePicker, 1);
+            Grid.SetRow(DatePicker, 1);
+            DatePicker.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Xamarin.Forms.DatePicker));
+            DatePicker.BackgroundColor = (Color)Application.Current.Resources["FrameBackgroundColor"];
+            DatePicker.TextColor = (Color)Application.Current.Resources["PrimaryTextColor"];
+            DatePicker.DateSelected += this.DatePicker_DateSelected;
+            header.Children.Add(DatePicker);
 
-            Grid.SetColumn(_TimePicker, 2);
-            Grid.SetRow(_TimePicker, 1);
-            _TimePicker.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Xamarin.Forms.TimePicker));
-            _TimePicker.BackgroundColor = (Color)Application.Current.Resources["FrameBackgroundColor"];
-            _TimePicker.TextColor = (Color)Application.Current.Resources["PrimaryTextColor"];
-            _TimePicker.PropertyChanged += this.TimePicker_PropertyChanged;
-            header.Children.Add(_TimePicker);
+            Grid.SetColumn(TimePicker, 2);
+            Grid.SetRow(TimePicker, 1);
+            TimePicker.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Xamarin.Forms.TimePicker));
+            TimePicker.BackgroundColor = (Color)Application.Current.Resources["FrameBackgroundColor"];
+            TimePicker.TextColor = (Color)Application.Current.Resources["PrimaryTextColor"];
+            TimePicker.PropertyChanged += this.TimePicker_PropertyChanged;
+            header.Children.Add(TimePicker);
 
-            _ResourcePicker.Visual = VisualMarker.Material;
-            Grid.SetRow(_ResourcePicker, 2);
-            Grid.SetColumnSpan(_ResourcePicker, 3);
-            _ResourcePicker.Title = AppResources.SelectGymResource;
-            _ResourcePicker.TitleColor = (Color)Application.Current.Resources["Accent"];
-            _ResourcePicker.BackgroundColor = (Color)Application.Current.Resources["FrameBackgroundColor"];
-            _ResourcePicker.TextColor = (Color)Application.Current.Resources["PrimaryTextColor"];
-            _ResourcePicker.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Picker));
-            _ResourcePicker.HorizontalTextAlignment = TextAlignment.Start;
-            _ResourcePicker.SelectedIndexChanged += this.ResourcePicker_SelectedIndexChanged;
-            header.Children.Add(_ResourcePicker);
+            ResourcePicker.Visual = VisualMarker.Material;
+            Grid.SetRow(ResourcePicker, 2);
+            Grid.SetColumnSpan(ResourcePicker, 3);
+            ResourcePicker.Title = AppResources.SelectGymResource;
+            ResourcePicker.TitleColor = (Color)Application.Current.Resources["Accent"];
+            ResourcePicker.BackgroundColor = (Color)Application.Current.Resources["FrameBackgroundColor"];
+            ResourcePicker.TextColor = (Color)Application.Current.Resources["PrimaryTextColor"];
+            ResourcePicker.FontSize = Device.GetNamedSize(NamedSize.Small, typeof(Picker));
+            ResourcePicker.HorizontalTextAlignment = TextAlignment.Start;
+            ResourcePicker.SelectedIndexChanged += this.ResourcePicker_SelectedIndexChanged;
+            header.Children.Add(ResourcePicker);
 
             resourceArrow.Source = "arrow_down.png";
             Grid.SetRow(resourceArrow, 2);
@@ -134,40 +126,40 @@ namespace GMA.Views {
             frame.Content = headerLayout;
             stackLayout.Children.Add(frame);
 
-            loadingText.Text = AppResources.Loading;
-            loadingText.Margin = new Thickness(0.0, 10.0);
-            loadingText.VerticalTextAlignment = TextAlignment.Center;
-            loadingText.HorizontalTextAlignment = TextAlignment.Center;
-            loadingText.FontSize = Device.GetNamedSize(NamedSize.Body, typeof(Label));
-            stackLayout.Children.Add(loadingText);
+            LoadingText.Text = AppResources.Loading;
+            LoadingText.Margin = new Thickness(0.0, 10.0);
+            LoadingText.VerticalTextAlignment = TextAlignment.Center;
+            LoadingText.HorizontalTextAlignment = TextAlignment.Center;
+            LoadingText.FontSize = Device.GetNamedSize(NamedSize.Body, typeof(Label));
+            stackLayout.Children.Add(LoadingText);
 
-            noResult.Text = AppResources.NoResult;
-            noResult.Margin = new Thickness(0.0, 10.0);
-            noResult.IsVisible = false;
-            noResult.VerticalTextAlignment = TextAlignment.Center;
-            noResult.HorizontalTextAlignment = TextAlignment.Center;
-            noResult.TextColor = (Color)Application.Current.Resources["Accent"];
-            noResult.FontSize = Device.GetNamedSize(NamedSize.Body, typeof(Label));
-            stackLayout.Children.Add(noResult);
+            NoResult.Text = AppResources.NoResult;
+            NoResult.Margin = new Thickness(0.0, 10.0);
+            NoResult.IsVisible = false;
+            NoResult.VerticalTextAlignment = TextAlignment.Center;
+            NoResult.HorizontalTextAlignment = TextAlignment.Center;
+            NoResult.TextColor = (Color)Application.Current.Resources["Accent"];
+            NoResult.FontSize = Device.GetNamedSize(NamedSize.Body, typeof(Label));
+            stackLayout.Children.Add(NoResult);
 
-            calendarView.BackgroundColor = (Color)Application.Current.Resources["PageBackgroundColor"];
-            calendarView.IsPullToRefreshEnabled = true;
-            calendarView.HasUnevenRows = true;
-            calendarView.SeparatorVisibility = SeparatorVisibility.None;
-            calendarView.Behaviors.Add(infiniteScrollBehavior);
+            CalendarView.BackgroundColor = (Color)Application.Current.Resources["PageBackgroundColor"];
+            CalendarView.IsPullToRefreshEnabled = true;
+            CalendarView.HasUnevenRows = true;
+            CalendarView.SeparatorVisibility = SeparatorVisibility.None;
+            CalendarView.Behaviors.Add(infiniteScrollBehavior);
             ScheduleItemTemplate schedulersTemplateLoader = new ScheduleItemTemplate();
             schedulersTemplateLoader.root = this;
             ((IDataTemplate)schedulersTemplate).LoadTemplate = schedulersTemplateLoader.LoadDataTemplate;
-            calendarView.ItemTemplate = schedulersTemplate;
+            CalendarView.ItemTemplate = schedulersTemplate;
 
-            footerLoader.HorizontalOptions = LayoutOptions.Center;
-            footerLoader.Visual = VisualMarker.Material;
-            footerLoader.WidthRequest = 30.0;
-            footerLoader.Color = (Color)Application.Current.Resources["Primary"];
-            footerLoader.VerticalOptions = LayoutOptions.Center;
-            calendarView.Footer = footerLoader;
+            FooterLoader.HorizontalOptions = LayoutOptions.Center;
+            FooterLoader.Visual = VisualMarker.Material;
+            FooterLoader.WidthRequest = 30.0;
+            FooterLoader.Color = (Color)Application.Current.Resources["Primary"];
+            FooterLoader.VerticalOptions = LayoutOptions.Center;
+            CalendarView.Footer = FooterLoader;
 
-            stackLayout.Children.Add(calendarView);
+            stackLayout.Children.Add(CalendarView);
             this.Content = stackLayout;
         }
 
