@@ -2,7 +2,6 @@ using GMA.Convertors;
 using GMA.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.Extended;
-using Xamarin.Forms.Internals;
 
 namespace GMA.Views {
     
@@ -34,7 +33,8 @@ namespace GMA.Views {
             LoadingText = new Label();
             NoResult = new Label();
             InfiniteScrollBehavior infiniteScrollBehavior = new InfiniteScrollBehavior();
-            DataTemplate schedulersTemplate = new DataTemplate();
+            // Each row of CalendarView is a card from CreateSchedulerCell.
+            DataTemplate schedulersTemplate = new DataTemplate(CreateSchedulerCell);
             FooterLoader = new ActivityIndicator();
             CalendarView = new ListView(ListViewCachingStrategy.RecycleElement);
 
@@ -147,9 +147,6 @@ namespace GMA.Views {
             CalendarView.HasUnevenRows = true;
             CalendarView.SeparatorVisibility = SeparatorVisibility.None;
             CalendarView.Behaviors.Add(infiniteScrollBehavior);
-            ScheduleItemTemplate schedulersTemplateLoader = new ScheduleItemTemplate();
-            schedulersTemplateLoader.root = this;
-            ((IDataTemplate)schedulersTemplate).LoadTemplate = schedulersTemplateLoader.LoadDataTemplate;
             CalendarView.ItemTemplate = schedulersTemplate;
 
             FooterLoader.HorizontalOptions = LayoutOptions.Center;
@@ -161,17 +158,6 @@ namespace GMA.Views {
 
             stackLayout.Children.Add(CalendarView);
             this.Content = stackLayout;
-        }
-
-        /// <summary>
-        /// Loads the rows of CalendarView: each one is a card from CreateSchedulerCell.
-        /// </summary>
-        private sealed class ScheduleItemTemplate {
-            internal Schedulers root;
-
-            internal object LoadDataTemplate() {
-                return root.CreateSchedulerCell();
-            }
         }
 
         /// <summary>
